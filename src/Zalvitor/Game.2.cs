@@ -1,0 +1,249 @@
+using UnityEngine;
+using System.Linq;
+using System.IO;
+using System.Text;
+using System.Xml;
+
+using Common.IO;
+
+namespace Zalvitor
+{
+    /// <summary>
+    /// Persists the last user as &lt;UserInfo&gt;&lt;User Username UserId/&gt;&lt;/UserInfo&gt; in
+    /// userinfo.xml under persistentDataPath.
+    /// </summary>
+    public class LatestUserInfo
+    {
+        private static string USERINFO_FILE = "userinfo.xml";
+
+        public string Username = "Default (Not logged in)";
+        public string UserId = "DefaultUser";
+
+        public LatestUserInfo()
+        {
+            // The device identifier replaces the field's initial value before any file is read.
+            UserId = SystemInfo.deviceUniqueIdentifier;
+        }
+
+        /// <summary>
+        /// A missing file is created from the current values. Malformed XML throws XmlException.
+        /// </summary>
+        public void Load()
+        {
+            string filePath = Application.persistentDataPath + '/' + USERINFO_FILE;
+
+            if (File.Exists(filePath))
+            {
+                byte[] tempData = FileHandle.ReadAllBytes(filePath);
+				string xmlResult = string.Empty;
+				UTF8Encoding utf8 = new UTF8Encoding(true);
+				xmlResult = utf8.GetString(tempData);
+
+                ParseData(xmlResult);
+            }
+            else
+            {
+                Save();
+            }
+        }
+
+        /// <summary>
+        /// Missing attributes keep their current values. With several User elements, the last one
+        /// wins.
+        /// </summary>
+        private void ParseData(string xmlData)
+        {
+            XmlDocument doc = new XmlDocument();
+            // External entities and DTDs are not resolved.
+            doc.XmlResolver = null;
+            doc.LoadXml(xmlData);
+
+            XmlNodeList user = doc.GetElementsByTagName("User");
+            foreach (XmlNode node in user)
+            {
+                if (node.Attributes["Username"] != null)
+                {
+                    Username = node.Attributes["Username"].InnerText;
+                }
+                if (node.Attributes["UserId"] != null)
+                {
+                    UserId = node.Attributes["UserId"].InnerText;
+                }
+            }
+        }
+
+        public void Save()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<UserInfo></UserInfo>");
+
+            XmlNode musRoot = doc.CreateNode(XmlNodeType.Element, "User", string.Empty);
+
+            XmlAttribute usernameatt = doc.CreateAttribute("Username");
+            usernameatt.InnerText = Username;
+            musRoot.Attributes.Append(usernameatt);
+
+            XmlAttribute userIdAtt = doc.CreateAttribute("UserId");
+            userIdAtt.InnerText = UserId;
+            musRoot.Attributes.Append(userIdAtt);
+
+            XmlElement root = doc.DocumentElement;
+            root.AppendChild(musRoot);
+
+            string filePath = Application.persistentDataPath + '/' + USERINFO_FILE;
+            // GetBytes never emits the byte-order mark, even with true.
+            byte[] encoding = new System.Text.UTF8Encoding(true).GetBytes(doc.OuterXml);
+
+			FileHandle.WriteAllBytes(filePath, encoding);
+        }
+    }
+
+    public class GameConfiguration
+    {
+        private int CURRENT_MAJOR_XMLVERSION = 0;
+        private int CURRENT_MINOR_XMLVERSION = 1;
+
+        private int maxSkillLevel = 100;
+        private int maxPowerLevel = 100;
+        public QualityLevel.Level qualityLevel = QualityLevel.Level.EMed;
+
+        public GameConfiguration()
+        {
+        }
+
+        private static string GAMECONFIGURATION_FILE = "gameconfigs.xml";
+
+        /// <summary>
+        /// Expects exactly two tab-separated numbers. For example, "120\t80" gives skill 120 and
+        /// power 80. Values above 32767 throw OverflowException.
+        /// </summary>
+        public bool ParseHttpData(string msg)
+        {
+            string[] data = msg.Split('\t');
+            if (data.Length != 2)
+            {
+                return false;
+            }
+
+            maxSkillLevel = System.Convert.ToInt16(data[0]);
+            maxPowerLevel = System.Convert.ToInt16(data[1]);
+            return true;
+        }
+
+        /// <summary>
+        /// A version mismatch returns false before any Config is read, leaving the defaults. A
+        /// missing Version element or missing attributes pass. Load ignores the result.
+        /// </summary>
+        public bool ParseData(string xmlData)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(xmlData);
+
+            XmlNodeList version = doc.GetElementsByTagName("Version");
+            int major = 0;
+            int minor = 1;
+            foreach (XmlNode node in version)
+            {
+                if (node.Attributes["Minor"] != null)
+                {
+                    minor = System.Convert.ToInt16(node.Attributes["Minor"].InnerText);
+                    if (minor != CURRENT_MINOR_XMLVERSION)
+                    {
+                        return false;
+                    }
+                }
+
+                if (node.Attributes["Major"] != null)
+                {
+                    major = System.Convert.ToInt16(node.Attributes["Major"].InnerText);
+                    if (major != CURRENT_MAJOR_XMLVERSION)
+                    {
+                        return false;
+                    }
+                }
+            }
+
+            XmlNodeList config = doc.GetElementsByTagName("Config");
+            foreach (XmlNode node in config)
+            {
+                if (node.Attributes["MaxSkillLevel"] != null)
+                {
+                    maxSkillLevel = System.Convert.ToInt16(node.Attributes["MaxSkillLevel"].InnerText);
+                }
+                if (node.Attributes["MaxPowerLevel"] != null)
+                {
+                    maxPowerLevel = System.Convert.ToInt16(node.Attributes["MaxPowerLevel"].InnerText);
+                }
+                if (node.Attributes["QualityLevel"] != null)
+                {
+                    // Applied immediately, so the stored value must be 0 to 2.
+                    qualityLevel = (QualityLevel.Level) System.Convert.ToInt16(node.Attributes["QualityLevel"].InnerText);
+                    Game.Instance.ApplyQualityLevel((int)qualityLevel);
+                }
+            }
+            return true;
+        }
+
+        public void Save()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<GameConfig></GameConfig>");
+
+            XmlNode musRoot = doc.CreateNode(XmlNodeType.Element, "Version", string.Empty);
+
+            XmlAttribute majorAtt = doc.CreateAttribute("Major");
+            majorAtt.InnerText = CURRENT_MAJOR_XMLVERSION.ToString();
+            musRoot.Attributes.Append(majorAtt);
+
+            XmlAttribute minorAtt = doc.CreateAttribute("Minor");
+            minorAtt.InnerText = CURRENT_MINOR_XMLVERSION.ToString();
+            musRoot.Attributes.Append(minorAtt);
+
+            XmlNode sfxRoot = doc.CreateNode(XmlNodeType.Element, "Config", string.Empty);
+
+            XmlAttribute maxSkillAtt = doc.CreateAttribute("MaxSkillLevel");
+            maxSkillAtt.InnerText = maxSkillLevel.ToString();
+            sfxRoot.Attributes.Append(maxSkillAtt);
+
+            XmlAttribute maxPowerAtt = doc.CreateAttribute("MaxPowerLevel");
+            maxPowerAtt.InnerText = maxPowerLevel.ToString();
+            sfxRoot.Attributes.Append(maxPowerAtt);
+
+            XmlAttribute qualityLevelAtt = doc.CreateAttribute("QualityLevel");
+            qualityLevelAtt.InnerText = ((int)qualityLevel).ToString();
+            sfxRoot.Attributes.Append(qualityLevelAtt);
+
+            XmlElement root = doc.DocumentElement;
+            root.AppendChild(musRoot);
+            root.AppendChild(sfxRoot);
+
+            string filePath = Application.persistentDataPath + '/' + GAMECONFIGURATION_FILE;
+            byte[] encoding = new System.Text.UTF8Encoding(true).GetBytes(doc.OuterXml);
+
+			FileHandle.WriteAllBytes(filePath, encoding);
+        }
+
+        /// <summary>
+        /// A missing file is written out with the defaults so the next Load finds it.
+        /// </summary>
+        public void Load()
+        {
+            string filePath = Application.persistentDataPath + '/' + GAMECONFIGURATION_FILE;
+
+            if (File.Exists(filePath))
+            {
+				byte[] tempData = FileHandle.ReadAllBytes(filePath);
+				string xmlResult = string.Empty;
+				UTF8Encoding utf8 = new UTF8Encoding(true);
+				xmlResult = utf8.GetString(tempData);
+
+                ParseData(xmlResult);
+            }
+            else
+            {
+                Save();
+            }
+        }
+    }
+}
