@@ -1,0 +1,41 @@
+// Stand-in for the glow effect component (shaderGlow): keeps its settings and whether it is lit; draws nothing.
+using UnityEngine;
+
+public class shaderGlow : MonoBehaviour
+{
+	public enum allowedModes
+	{
+		userCallFunctions,
+		alwaysOn
+	}
+
+	public enum labelModes
+	{
+		onMouseEnter
+	}
+
+	public allowedModes glowMode;
+	public labelModes labelMode;
+	public string labelToDisplay = "";
+	public Color glowColor = Color.white;
+	public float glowIntensity = 1f;
+	public float glowOpacity = 1f;
+	public bool flashing;
+	public float flashSpeed = 1f;
+	public bool useNormal;
+	public bool scaleGlow;
+	public bool noOcclusion;
+
+	/// <summary>Host side: whether the glow is switched on.</summary>
+	public bool IsLit { get; private set; }
+
+	public void lightOn()
+	{
+		IsLit = true;
+	}
+
+	public void lightOff()
+	{
+		IsLit = false;
+	}
+}
