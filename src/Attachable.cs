@@ -82,7 +82,7 @@ public class Attachable : MonoBehaviour {
     void OnCollisionEnter(Collision collision)
     {
         ObjectData data = collision.collider.gameObject.GetComponent<ObjectData>();
-        if (data != null && data.type == ObjectType.Car ) // hit!
+        if (data != null && data.type == ObjectData.ObjectType.ETrajectile ) // hit!
         {
             Deattach();
             ml.TargetCompleted(gameObject);

@@ -118,7 +118,7 @@ public class Character : MonoBehaviour {
             }
 
             ExerciseData ed = targetObject.GetComponent<ExerciseData>(); 
-            if (ed.exerciseType == ExerciseData.ExerciseType.EDefineExercise) {
+            if (ed.exerciseType == ExerciseData.ExerciseType.EGeneric) {
                 CurrentExercise = new ExerciseGeneric();
                 CurrentExercise.StartExercise(animator, targetObject);
             }
@@ -936,7 +936,7 @@ public class Character : MonoBehaviour {
             int cancelAnimationHash = Animator.StringToHash("Cancel");
             animator.ResetTrigger(cancelAnimationHash);
             animator.SetTrigger(cancelAnimationHash);
-            if (targetObjectData.type == ObjectData.ObjectType.EShootingSpot)
+            if (targetObjectData.type == ObjectData.ObjectType.ETrajectile)
             {
                 enterState(State.EShooting);
             }
@@ -964,7 +964,7 @@ public class Character : MonoBehaviour {
         ActiveState = State.EExercise;
         ExerciseData ed = targetObject.GetComponent<ExerciseData>();
 
-        if (ed.exerciseType == ExerciseData.ExerciseType.EDefineExercise)
+        if (ed.exerciseType == ExerciseData.ExerciseType.EGeneric)
         {
             CurrentExercise = new ExerciseGeneric();
             CurrentExercise.StartExercise( animator, targetObject );

@@ -59,7 +59,7 @@ public class DropLogic : MonoBehaviour
 		}
 
 		ObjectData objectData = collision.gameObject.GetComponent<ObjectData>();
-		if (objectData != null && objectData.type == ObjectData.ItemType.EBall)
+		if (objectData != null && objectData.type == ObjectData.ObjectType.ETrajectile)
 		{
 			SetGlow(gameObject, false);
 

@@ -202,8 +202,8 @@ public class MainMenu : MonoBehaviour {
         // again. dataChanged is forced on so that SaveGameData writes the cloud copy to local
         // storage.
         Game.Instance.Data.DoNotAllowSave = true;
-        bool gamePaused;
-        Player player = Game.Instance.Data.ParseData(receivedPlayerData, out gamePaused);
+        bool gamePaused = false;
+        Player player = Game.Instance.Data.ParseData(receivedPlayerData, ref gamePaused);
 
         Game.Instance.UpdatePlayer(player);
 
@@ -360,8 +360,8 @@ public class MainMenu : MonoBehaviour {
                 // uploaded instead of being compared.
                 if (gdas.d != string.Empty)
                 {
-                    bool lsPaused;
-                    int cloudLevel = Game.Instance.Data.GetLevelFromData(gdas.d, out lsPaused);
+                    bool lsPaused = false;
+                    int cloudLevel = Game.Instance.Data.GetLevelFromData(gdas.d, ref lsPaused);
                     // Local progress as a linear level number, with 30 days per scene. Example:
                     // Day 4 in scene 2 gives 4 + 1 + 60 = 65.
                     int localLevel = Game.Instance.Player.Day + 1 + (Game.Instance.Player.CurrentSceneIndex * 30);
@@ -457,7 +457,7 @@ public class MainMenu : MonoBehaviour {
         // cleared here. If no save exists, a new player is created and saved at once.
         if (Game.Instance.ApplicationStarted)
         {
-            Player player = Game.Instance.Data.LoadFrom(userId, out gamePaused);
+            Player player = Game.Instance.Data.LoadFrom(userId, ref gamePaused);
             Game.Instance.UpdatePlayer(player);
             Game.Instance.ApplicationStarted = false;
 

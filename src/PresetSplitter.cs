@@ -24,7 +24,7 @@ public class PresetSplitter : MonoBehaviour {
 		
 		ObjectData data = collision.gameObject.GetComponent<ObjectData> ();
 		
-		if (data != null && data.type == SpawnType.Cube && this.transform.parent != null) {
+		if (data != null && data.type == ObjectData.ObjectType.ETrajectile && this.transform.parent != null) {
 
 			// Kept because DetachChildren clears this.transform.parent.
 			Transform prnt = this.transform.parent;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zalvitor;
 
 /// <summary>
 /// Plays the hit sample on impact, then mutes this object for about two seconds so bounces do not

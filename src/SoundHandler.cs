@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI; //For GUI
+using Zalvitor;
 
 public class SoundHandler : MonoBehaviour {
 	

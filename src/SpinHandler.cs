@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Zalvitor;
 
 /// <summary>
 /// Bends the ball in flight with an extra constant force until it touches anything, then lets it

@@ -26,7 +26,7 @@ public class Switch : MonoBehaviour {
 	void OnCollisionEnter(Collision collision)
 	{
 		ObjectData od = collision.collider.gameObject.GetComponent<ObjectData>();
-		if (od != null && od.type == ObjectType.EBall)
+		if (od != null && od.type == ObjectData.ObjectType.ETrajectile)
 		{
 			Debug.Log("Invoking " + MethodToCall);
 			// Invoke works by name, so renaming the target method silently breaks the link.

@@ -445,7 +445,7 @@ namespace Zalvitor
                             // A missing Condition defaults to 100 and a missing State to owned.
                             def.Condition = Util.ReadAttribute<float>(item, "Condition", 100);
                             def.Units = Util.ReadAttribute<int>(item, "Units", 0);
-                            def.state = (ItemListDefinition.ItemState)Util.ReadAttribute<int>(item, "State", (int)ItemListDefinition.ItemState.EOwned);
+                            def.state = (ItemListDefinition.ItemState)Util.ReadAttribute<int>(item, "State", (int)ItemListDefinition.ItemState.EAvailable);
                             //ffffffffffff well this is stupid but gotta deal with it, forcing energy category to remain locked is stupid
                             if (category_id == Category.Type.EEnergy && def.state == ItemListDefinition.ItemState.EAvailable)
                             {
@@ -460,9 +460,9 @@ namespace Zalvitor
                             }
 
                             playerInstance.AddOwnedItem(def);
-                            // Only owned items become the selected gear; an empty name falls back
+                            // Only items in use become the selected gear; an empty name falls back
                             // to the default item, or no hat.
-                            if (def.state == ItemListDefinition.ItemState.EOwned)
+                            if (def.state == ItemListDefinition.ItemState.EInUse)
                             {
                                 switch (category_id)
                                 {

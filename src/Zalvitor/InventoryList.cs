@@ -37,7 +37,7 @@ namespace Zalvitor
 			else if (subItem.state == ItemListDefinition.ItemState.EUnlocked) {
 				ShowBuyItemDialog (button);
 			} 
-			else if (subItem.state == ItemListDefinition.ItemState.ENone && subItem.Purchasable &&
+			else if (subItem.state == ItemListDefinition.ItemState.EUnlocked && subItem.Purchasable &&
         (subItem.category == Category.Type.EBalls || subItem.category == Category.Type.EShoes)) {
 				ShowBuyItemDialog(button);
 			} else {

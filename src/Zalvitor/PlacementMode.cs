@@ -61,7 +61,7 @@ namespace Zalvitor
 			placementUIDynamic = placementUIRoot.transform.FindChild ("Dynamic").gameObject;
 			placementUIRoot.SetActive (false);
 
-			placementUIRoot3D = Instantiate(Resources.Load("PlacementIndicator3D")) as GameObject;
+			placementUIRoot3D = Object.Instantiate(Resources.Load("PlacementIndicator3D")) as GameObject;
 			placementUIRoot3D.name = "PlacementHelper";
 			placementUIRoot3D.SetActive (false);
 
@@ -111,7 +111,7 @@ namespace Zalvitor
 		{
 			activeDropTarget = null;
 			Game.Instance.RemoveFromAddedObjects (placementObject);
-			Destroy (placementObject);
+			Object.Destroy (placementObject);
 			DisablePlacementMode ();
 		}
 
@@ -126,7 +126,7 @@ namespace Zalvitor
 			{
 				ObjectData objectData = placementObject.GetComponent<ObjectData> ();
 
-				GameObject clone = Instantiate(Resources.Load(objectData.Item.Prefab)) as GameObject;
+				GameObject clone = Object.Instantiate(Resources.Load(objectData.Item.Prefab)) as GameObject;
 				FreezeObject(clone);
 
 				clone.transform.position = placementObject.transform.position;
@@ -354,7 +354,7 @@ namespace Zalvitor
 			{	
 				if (definition.Prefab.Length > 0)
 				{
-					GameObject clone = Instantiate (Resources.Load (definition.Prefab)) as GameObject;
+					GameObject clone = Object.Instantiate (Resources.Load (definition.Prefab)) as GameObject;
 					clone.name = definition.Prefab;
 
                     objectToBePlaced = clone;
@@ -392,7 +392,7 @@ namespace Zalvitor
 			{
 				if (definition.Prefab.Length > 0)
 				{
-					GameObject clone = Instantiate (Resources.Load (definition.Prefab)) as GameObject;
+					GameObject clone = Object.Instantiate (Resources.Load (definition.Prefab)) as GameObject;
 					clone.name = definition.Prefab;
 
                     stateToEnable = GameState.EDrill;
@@ -401,7 +401,7 @@ namespace Zalvitor
 			}
 			else
 			{
-				GameObject clone = Instantiate(Resources.Load(definition.Prefab)) as GameObject;
+				GameObject clone = Object.Instantiate(Resources.Load(definition.Prefab)) as GameObject;
                 objectToBePlaced = clone;
 
                 // GoalAttacher
@@ -418,10 +418,10 @@ namespace Zalvitor
 				ObjectData objectData = clone.GetComponentInChildren<ObjectData> ();
 				// Trajectiles are put under a new ShootingSpot that carries the shot count. From
 				// here on, the spot is the object that gets positioned and registered, on layer 9.
-				if (objectData != null && objectData.type == ObjectData.ObjectType.EInGameTrajectile)
+				if (objectData != null && objectData.type == ObjectData.ObjectType.ETrajectile)
 				{
 					clone.name = "Trajectile";
-					GameObject shootingSpot = Instantiate (Resources.Load("ShootingSpot")) as GameObject;
+					GameObject shootingSpot = Object.Instantiate (Resources.Load("ShootingSpot")) as GameObject;
 					shootingSpot.name = "ShootingSpot";
 
 					ShootingSpotProperty property = shootingSpot.GetComponent<ShootingSpotProperty>();
@@ -793,7 +793,7 @@ namespace Zalvitor
 			if (cameraFlyTempObject != null)
 			{
 				cameraController.enabled = false;
-				Destroy (cameraFlyTempObject);
+				Object.Destroy (cameraFlyTempObject);
 				cameraFlyTempObject = null;
 			}
 

@@ -270,11 +270,11 @@ namespace Zalvitor
                     // The maximum always counts the full gain, so days not yet in the Normal state
                     // still lower the Skill and Power ratios.
                     cachedMaxSkillValue += item.accuracyGain;
-                    if (dayState == Mark.State.ENormal)
+                    if (dayState == Mark.State.Passed)
                         cachedSkillValue += ratio * item.accuracyGain;
 
                     cachedMaxPowerValue += item.powerGain;
-                    if (dayState == Mark.State.ENormal)
+                    if (dayState == Mark.State.Passed)
                         cachedPowerValue += ratio * item.powerGain;
                 }
 

@@ -25,7 +25,7 @@ namespace Zalvitor
             {
                 // The projectile's ObjectData is disabled on the first hit so one ball cannot
                 // score on more than one target.
-                if(data.type == ObjectData.Type.ETrajectile && data.enabled == true)
+                if(data.type == ObjectData.ObjectType.ETrajectile && data.enabled == true)
                 {
                     gameObject.SetActive(false);
                     data.enabled = false;

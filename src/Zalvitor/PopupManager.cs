@@ -29,6 +29,7 @@ namespace Zalvitor
 				public GameObject TutorialTasks ;
 				public GameObject TutorialOnscreenUI ;
 				public GameObject TutorialOutro ;
+				public GameObject KeepyUpRoot ;
 
 				public RewardPopup RewardPopup;
 				public ChallengeEndFrame ChallengeEndFrame;
@@ -99,6 +100,9 @@ namespace Zalvitor
 				
 						TutorialOutro = GameObject.Find ("HUD/Canvas/Training/Tutorial/Outro") ;
 			    TutorialOutro.SetActive( false ) ;
+
+						// The keepie-uppie drill's UI (KeppieUppieUI); it shows and hides itself.
+						KeepyUpRoot = GameObject.Find ("HUD/Canvas/Training/KeepyUp") ;
 
 				}
 			

@@ -152,7 +152,7 @@ namespace Zalvitor
 						data.Condition = 100f;
 						// Keeps an equipped item equipped; energy items never get the available
 						// state.
-						if (data.state != ItemListDefinition.ItemState.EEquipped && data.category != Category.Type.EEnergy)
+						if (data.state != ItemListDefinition.ItemState.EInUse && data.category != Category.Type.EEnergy)
 								data.state = ItemListDefinition.ItemState.EAvailable;
 						// Energy is applied only below 100, so buying an energy item at full
 						// energy plays no sound and adds nothing.

@@ -43,7 +43,7 @@ namespace Zalvitor
 			}
 			else
 			{
-				if (character.ActiveState != Zalvitor.Character.State.EEnergyOut)
+				if (character.ActiveState != Character.State.EEnergyOut)
 				{
 					CreateTrajectile(Game.Instance.Player.SelectedTrajectile);
 					character.GoToTarget(currentShootingSpot, false, true);
@@ -144,7 +144,7 @@ namespace Zalvitor
 
 			if (trajectileObject)
 			{
-				Destroy(trajectileObject);
+				UnityEngine.Object.Destroy(trajectileObject);
 				trajectileObject = null;
 			}
 
@@ -205,7 +205,7 @@ namespace Zalvitor
 				trailObject.transform.position = handPos;
 			}
 
-			if (character.ActiveState != Zalvitor.Character.State.EShoot && character.ActiveState != Zalvitor.Character.State.EEnergyOut)
+			if (character.ActiveState != Character.State.EShoot && character.ActiveState != Character.State.EEnergyOut)
 			{
 				HandleSwipeGesture(time, position, buttonPressed);
 			}
@@ -218,7 +218,7 @@ namespace Zalvitor
 		{
 			base.OnTrainingCancel();
 
-			if (character.ActiveState != Zalvitor.Character.State.EShoot)
+			if (character.ActiveState != Character.State.EShoot)
 			{
 				mainLogic.EnablePlacementMode();
 			}

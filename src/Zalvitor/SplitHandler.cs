@@ -36,7 +36,7 @@ namespace Zalvitor
 			}
 
 			ObjectData od = Util.GetObjectData(collision.gameObject);
-			if ( od != null && od.type == ObjectType.EBall)
+			if ( od != null && od.type == ObjectData.ObjectType.ETrajectile)
 			{
 				// Hits at or below velocityToBreak, 10 by default, do nothing.
 				if (collision.relativeVelocity.magnitude > velocityToBreak)

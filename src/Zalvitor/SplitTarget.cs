@@ -39,7 +39,7 @@ namespace Zalvitor
 			if (splitController != null && splitController.informed == false)
 			{
 				ObjectData objData = Util.GetObjectData(other.gameObject);
-				if (objData != null && objData.type == ObjectType.EBall)
+				if (objData != null && objData.type == ObjectData.ObjectType.ETrajectile)
 				{
 					if (target != null)
 					{
