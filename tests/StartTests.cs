@@ -1,0 +1,23 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests : GameTest
+{
+	[Fact]
+	public void LogoVideoThenMenuMusicAndIntro()
+	{
+		GameObject logo = new GameObject();
+		logo.AddComponent<FendevelLogoPlayer>();
+
+		Assert.True(EngineHost.RunUntil(() => EngineHost.SceneLoads.Contains("Intro"), 300));
+		EngineHost.Frame();
+
+		Assert.Equal(new[] { "Fendevel_Cinematic_Intro_portrait.mp4" }, EngineHost.MoviesPlayed);
+		AudioSource music = System.Array.Find(GameObject.FindGameObjectsWithTag("AudioSource"),
+			g => g.GetComponent<AudioSource>().isPlaying).GetComponent<AudioSource>();
+		Assert.Equal("MenuMusic", music.clip.name);
+		Assert.True(music.loop);
+		Assert.Equal(new[] { "Intro" }, EngineHost.LoadedScenes);
+		Assert.True(logo == null);
+	}
+}
