@@ -38,11 +38,15 @@ public class MainMenu : MonoBehaviour {
         }
     }
 
+    private GameObject cachedOnlineIndicator;
+
     private GameObject onlineIndicator
     {
         get
         {
-            return GameObject.Find("MenuCanvas/Buttons/LoginLayout/OnlineIndicator");
+            if (cachedOnlineIndicator == null)
+                cachedOnlineIndicator = GameObject.Find("MenuCanvas/Buttons/LoginLayout/OnlineIndicator");
+            return cachedOnlineIndicator;
         }
     }
 

@@ -227,10 +227,9 @@ namespace Zalvitor
             // dy is the drop from the ball to the landing height of -0.4.
             float dy = -0.4f - ball.transform.position.y;
 
-            // The term is not square-rooted, so flightTime is an estimate rather than the exact
-            // projectile root.
+            // The later root of dy = vy * t - g * t * t / 2.
             float roots_inside = vy * vy / (g * g) - 2.0f * dy / g;
-            flightTime = Mathf.Max(vy / g + roots_inside, vy / g - roots_inside);
+            flightTime = Mathf.Max(vy / g + Mathf.Sqrt(roots_inside), vy / g - Mathf.Sqrt(roots_inside));
             flightTimeStart = Time.time;
 
             // Kick!

@@ -395,6 +395,7 @@ namespace Zalvitor
 					GameObject clone = Object.Instantiate (Resources.Load (definition.Prefab)) as GameObject;
 					clone.name = definition.Prefab;
 
+                    objectToBePlaced = clone;
                     stateToEnable = GameState.EDrill;
 					menuDeactivate = true;
 				}
@@ -731,6 +732,10 @@ namespace Zalvitor
 				case GameState.EPlacement:
 					EnablePlacementMode (objectToBePlaced);
 					break;
+
+				case GameState.EDrill:
+					mainLogic.EnableDrillMode (objectToBePlaced);
+					break;
 			}
 
 			stateToEnable = GameState.ENone;
@@ -848,8 +853,8 @@ namespace Zalvitor
 		}
 
 		/// <summary>
-		/// Nothing here turns the goal's SplitHandlers back on. Also, rigidbody constraints are set
-		/// to None rather than to the values they had before freezing.
+		/// Rigidbody constraints are set to None rather than to the values they had before
+		/// freezing.
 		/// </summary>
 		void UnfreezePhysics()
 		{
@@ -859,7 +864,7 @@ namespace Zalvitor
 				SplitHandler[] goals = goal.GetComponentsInChildren<SplitHandler> ();
 				foreach (var g in goals)
 				{
-					g.enabled = false;
+					g.enabled = true;
 				}
 			}
 
