@@ -111,16 +111,17 @@ public class Character : MonoBehaviour {
           
         }
         else if (ActiveState == State.EGadgetExercise) {
-            // The listeners are raised before the exercise starts. targetObject must have an
-            // ExerciseData component, and only EDefineExercise starts an exercise here.
-            if (ExerciseLocationReached != null) {
-                ExerciseLocationReached(this, EventArgs.Empty);
-            }
-
+            // The listeners are raised once the exercise has started, as they subscribe to it.
+            // targetObject must have an ExerciseData component, and only EGeneric starts an
+            // exercise here.
             ExerciseData ed = targetObject.GetComponent<ExerciseData>(); 
             if (ed.exerciseType == ExerciseData.ExerciseType.EGeneric) {
                 CurrentExercise = new ExerciseGeneric();
                 CurrentExercise.StartExercise(animator, targetObject);
+            }
+
+            if (ExerciseLocationReached != null) {
+                ExerciseLocationReached(this, EventArgs.Empty);
             }
         }
         else if( ActiveState == State.EBallLauncherExercise ) {

@@ -3,22 +3,20 @@ using UnityEngine;
 namespace Zalvitor
 {
 	/// <summary>
-	/// Keeps an object on the scene's goal: at the goal's GoalCenter child, turned as the goal is.
+	/// Keeps an object on the scene's goal: at the goal's position, turned as the goal is.
 	/// A goal accessory is therefore placed without a free spot of its own, and follows a goal that
 	/// moves.
 	/// </summary>
 	public class GoalAttacher : MonoBehaviour
 	{
 		private GameObject goal;
-		private Transform goalCenter;
 
 		/// <summary>
-		/// The goal named by the active scene must exist, with a GoalCenter child.
+		/// The goal named by the active scene must exist.
 		/// </summary>
 		public void Initialize()
 		{
 			goal = GameObject.Find(Game.Instance.ActiveScene.GoalName);
-			goalCenter = goal.transform.FindChild("GoalCenter");
 			Attach();
 		}
 
@@ -33,7 +31,7 @@ namespace Zalvitor
 
 		private void Attach()
 		{
-			transform.position = goalCenter.position;
+			transform.position = goal.transform.position;
 			transform.rotation = goal.transform.rotation;
 		}
 	}

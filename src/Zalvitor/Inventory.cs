@@ -38,7 +38,7 @@ namespace Zalvitor {
 			this.inventory = GameObject.Find("HUD/Canvas/Training/Inventory").gameObject;
 			this.inventory.SetActive(false);
 
-			var itemsPanel = GameObject.Find("HUD/Canvas/Training/Inventory/ItemsPanel");
+			var itemsPanel = this.inventory.transform.FindChild("ItemsPanel").gameObject;
 			// Handler removed again in Uninitialize, which looks the panel up by the same path.
 			itemsPanel.GetComponent<ListEventHandler>().ItemsPanelHideCompleted += Inventory_ItemsPanelHideCompleted;
 

@@ -338,7 +338,7 @@ namespace Zalvitor
                 // step.
                 case ChallengeState.ELoading:
                     {
-                        itemsPanel = GameObject.Find("HUD/Canvas/Training/ItemsPanel");
+                        itemsPanel = GameObject.Find("HUD/Canvas/Training").transform.FindChild("ItemsPanel").gameObject;
                         
                         character.transform.position = new Vector3(10, 0, 0);
                         ActiveState = ChallengeState.ESplash;
