@@ -290,15 +290,14 @@ namespace Zalvitor
 
         public void EnableEnergyConsumption(float energy)
         {
-            Nrg = energy;
             nrgConsumptionEnabled = true;
+            Nrg = energy;
         }
 
         public void DisableEnergyConsumption()
         {
-            nrgConsumptionEnabled = false;
-            // Flag is cleared first, so this write is dropped and nrg keeps whatever value it had.
             Nrg = MAX_ENERGY_LEVEL;
+            nrgConsumptionEnabled = false;
         }
 
         public float Nrg
@@ -306,9 +305,7 @@ namespace Zalvitor
             get { return nrg; }
             set 
             { 
-                // While consumption is disabled every write is ignored, including AddEnergy and
-                // EnableEnergyConsumption's own assignment, which is why that method sets Nrg
-                // before enabling.
+                // While consumption is disabled every write is ignored, AddEnergy's included.
                 if(nrgConsumptionEnabled)
                 {
 
@@ -554,7 +551,7 @@ namespace Zalvitor
             }
         }
 
-        private int day = -1;
+        private int day = 0;
 
         public int Day
         {
