@@ -126,9 +126,9 @@ public class SoundHandler : MonoBehaviour {
 					fadeOut = false;
 					if (userControl == false)
 					{
-						// Pooled loops are released through SoundHandler so the looping dictionary
-						// entry is removed as well.
-						Game.Instance.SoundHandler.stop(sampleName, false);
+						// The faded stop already removed the looping dictionary entry; stopping the
+						// source here returns it to the pool.
+						source.Stop();
 					}
 					else
 					{
@@ -299,9 +299,13 @@ public class SoundHandler : MonoBehaviour {
 			// If clip is found
 			if (result == true) 
 			{
+				// Taken out of the pool: not free, and no longer the cached free source.
+				nextFreeSource.setFree(false);
 				nextFreeSource.Reserved = true;
 				nextFreeSource.SetClip(clip);
-				return nextFreeSource;
+				AudioSourceExt prepared = nextFreeSource;
+				nextFreeSource = null;
+				return prepared;
 			}
 		}
 	
