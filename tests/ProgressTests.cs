@@ -1,0 +1,96 @@
+using System.Linq;
+using UnityEngine;
+using Zalvitor;
+using Xunit;
+
+public class ProgressTests : GameTest
+{
+	// The game as the main menu starts it for a new player: data, scenes and items, then the player.
+	internal static Player StartGame()
+	{
+		GameObject ads = new GameObject();
+		ads.name = "AdManager";
+		ads.AddComponent<AdManager>();
+		Game.Instance.Initialize();
+		Game.Instance.CreatePlayer();
+		Game.Instance.Player.Day = 0;
+		return Game.Instance.Player;
+	}
+
+	[Fact]
+	public void ChallengeCompletionPaysUnlocksTheRewardAndRecountsSkill()
+	{
+		Player player = StartGame();
+		Schedule schedule = Game.Instance.CurrentScene.CalendarSchedule;
+		Day first = schedule.CurrentDay();
+		int completions = 0;
+		first.challenge.Completed += (s, e) => completions++;
+
+		// The playground's first day pays 50 coins and gives Uniform 1.
+		first.challenge.NumberOfStars = 2;
+		Assert.True(first.CompleteChallenge());
+		Assert.True(first.challenge.IsCompleted);
+		Assert.Equal(1050, player.Coins);
+		ItemListDefinition uniform = Game.Instance.GetItemByName("Uniform 1");
+		Assert.Equal(ItemListDefinition.ItemState.EAvailable, uniform.state);
+		Assert.Same(uniform, player.ownedItems["Uniform 1"]);
+		Assert.Equal(2, player.CurrentStarCount);
+		first.challenge.IsCompleted = true;
+		Assert.Equal(1, completions);
+
+		// The second day has no reward. With the first day passed, its 4 accuracy points (of the
+		// 44 of all days) count at two stars of three.
+		player.Day = 1;
+		Day second = schedule.CurrentDay();
+		second.challenge.NumberOfStars = 3;
+		Assert.False(second.CompleteChallenge());
+		Assert.Equal(1100, player.Coins);
+		Assert.Equal(5, player.CurrentStarCount);
+		Assert.Equal(2f / 3f * 4f / 44f, player.Skill, 4);
+	}
+
+	[Fact]
+	public void RewardsOfPassedScenesAndDaysUnlock()
+	{
+		Player player = StartGame();
+		ItemListDefinition uniform = Game.Instance.GetItemByName("Uniform 1"); // playground, day 1
+		ItemListDefinition slalom = Game.Instance.GetItemByName("Slalom"); // playground, day 3
+		ItemListDefinition leather = Game.Instance.GetItemByName("Leather Football"); // street, day 1
+		ItemListDefinition sprint = Game.Instance.GetItemByName("Sprint"); // street, day 3
+
+		// On the first day nothing has been passed.
+		Game.Instance.UnlockAchievedRewards();
+		Assert.Equal(ItemListDefinition.ItemState.ELocked, uniform.state);
+
+		// On the street's third day: every playground reward and the street's first one. A reward
+		// already owned keeps its state.
+		slalom.state = ItemListDefinition.ItemState.EAvailable;
+		player.CurrentSceneIndex = 1;
+		player.Day = 2;
+		Game.Instance.UnlockAchievedRewards();
+		Assert.Equal(ItemListDefinition.ItemState.EUnlocked, uniform.state);
+		Assert.Equal(ItemListDefinition.ItemState.EAvailable, slalom.state);
+		Assert.Equal(ItemListDefinition.ItemState.EUnlocked, leather.state);
+		Assert.Equal(ItemListDefinition.ItemState.ELocked, sprint.state);
+	}
+
+	[Fact]
+	public void DayIsCompleteWithAllItsTasksAndItsChallenge()
+	{
+		StartGame();
+		Day day = Game.Instance.CurrentScene.CalendarSchedule.FirstDay();
+		Task[] tasks = day.dailyTasks.Values.ToArray();
+		Assert.False(day.IsTaskListCompleted);
+
+		// Progress as a save restores it: one task is still short of its target.
+		tasks[0].Reinitialize(3, 3);
+		tasks[1].Reinitialize(6, 5);
+		tasks[2].Reinitialize(4, 5);
+		Assert.False(day.IsTaskListCompleted);
+		tasks[2].Reinitialize(5, 5);
+		Assert.True(day.IsTaskListCompleted);
+		Assert.False(day.IsCompleted);
+		day.challenge.IsCompleted = true;
+		Assert.True(day.IsCompleted);
+	}
+}

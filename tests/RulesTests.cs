@@ -1,0 +1,128 @@
+using System;
+using Zalvitor;
+using Xunit;
+
+public class RulesTests : GameTest
+{
+	const float G = 9.82f;
+
+	// The kick's height after flying range forward at speed v and angle a.
+	static double HeightAt(float range, float v, float a)
+	{
+		return range * Math.Tan(a) - G * range * range / (2 * v * v * Math.Cos(a) * Math.Cos(a));
+	}
+
+	[Fact]
+	public void KickSpeedAndAngleReachTheTarget()
+	{
+		float v = 0, a = 0, vY = 0;
+		// 20 m away on the ground, asking for a 5 m peak.
+		GameMode.IterateParameters(0f, 20f, G, 5f, ref v, ref a, ref vY);
+		Assert.Equal(0, HeightAt(20f, v, a), 3);
+		Assert.Equal(v * Math.Sin(a), vY, 3);
+
+		// 15 m away and 2.5 m up.
+		GameMode.IterateParameters(2.5f, 15f, G, 6f, ref v, ref a, ref vY);
+		Assert.Equal(2.5, HeightAt(15f, v, a), 3);
+
+		// 60 m away only the fastest speeds reach; a reaching kick wins over slow ones that fall
+		// short, though their peaks are nearer the 1 m asked.
+		GameMode.IterateParameters(0f, 60f, G, 1f, ref v, ref a, ref vY);
+		Assert.Equal(0, HeightAt(60f, v, a), 3);
+	}
+
+	[Fact]
+	public void KickOutOfReachFallsBackAndNoFitKeepsTheInputs()
+	{
+		// 200 m is beyond every speed tried: the clamped root still gives an angle,
+		// atan(v²/(g·range)), and the kick falls short.
+		float v = 0, a = 0, vY = 0;
+		GameMode.IterateParameters(0f, 200f, G, 5f, ref v, ref a, ref vY);
+		Assert.True(v > 0);
+		Assert.Equal(Math.Atan(v * v / (G * 200f)), a, 3);
+		Assert.True(HeightAt(200f, v, a) < 0);
+
+		// 1 m up at 5 cm every kick would carry past twice the range: the outputs keep what was passed.
+		v = 1f;
+		a = 2f;
+		vY = 3f;
+		GameMode.IterateParameters(1f, 0.05f, G, 1f, ref v, ref a, ref vY);
+		Assert.Equal(new[] { 1f, 2f, 3f }, new[] { v, a, vY });
+	}
+
+	[Fact]
+	public void SkillAndPowerCountTheStarsOfPassedDaysOnly()
+	{
+		Player player = ProgressTests.StartGame();
+		int[][] stars = { new[] { 3, 2, 0 }, new[] { 3, 0, 0 }, new[] { 3, 0, 0 } };
+		for (int scene = 0; scene < 3; scene++)
+			for (int day = 0; day < 3; day++)
+				Game.Instance.GetScene(scene).CalendarSchedule.days[day].challenge.NumberOfStars = stars[scene][day];
+		int changes = 0;
+		player.SkillChanged += (s, e) => changes++;
+
+		// On the street's first day: the playground is passed, the street's first day is current
+		// and the stadium is locked, so only the playground's stars count. Its days give accuracy
+		// 4, 5, 5 and power 5, 4, 4, of 44 and 42 over all days.
+		player.CurrentSceneIndex = 1;
+		player.RecalculateSkillData();
+		Assert.Equal((4f + 5f * 2f / 3f) / 44f, player.Skill, 4);
+		Assert.Equal((5f + 4f * 2f / 3f) / 42f, player.Power, 4);
+		Assert.Equal(11, player.CurrentStarCount);
+		Assert.Equal(27, player.MaxStarCount);
+		Assert.Equal(1, changes);
+
+		player.RecalculateSkillData();
+		Assert.Equal(1, changes);
+	}
+
+	[Fact]
+	public void EffectiveSkillScalesWithEnergyAddsTheBallAndYieldsToAPersistentSkill()
+	{
+		Player player = ProgressTests.StartGame();
+		foreach (Day day in Game.Instance.GetScene(0).CalendarSchedule.days)
+			day.challenge.NumberOfStars = 3;
+		player.CurrentSceneIndex = 1;
+		player.RecalculateSkillData();
+		float skill = 14f / 44f;
+
+		player.Nrg = 50f;
+		Assert.Equal(skill * 0.5f, player.EffectiveSkill, 4);
+		player.SelectedTrajectile = Game.Instance.GetItemByName("Leather Football");
+		Assert.Equal(skill * 0.5f + 0.1f, player.EffectiveSkill, 4);
+		// Exhausted, the player keeps a tenth of the skill.
+		player.Nrg = 0f;
+		Assert.Equal(skill * 0.1f + 0.1f, player.EffectiveSkill, 4);
+
+		player.EnablePersistentSkill(0.8f);
+		Assert.Equal(0.8f, player.EffectiveSkill);
+		player.DisablePersistentSkill();
+		Assert.Equal(skill * 0.1f + 0.1f, player.EffectiveSkill, 4);
+	}
+
+	[Fact]
+	public void ScheduleWhoseRewardIsNoItemOfItsCategoryIsRefused()
+	{
+		ProgressTests.StartGame();
+		Assert.True(Calendar.ValidateSchedule(ScheduleRewarding("Gear - Uniform", "Uniform 1")));
+		Assert.True(Calendar.ValidateSchedule(ScheduleRewarding("None", "Uniform 1")));
+		Assert.False(Calendar.ValidateSchedule(ScheduleRewarding("Gear - Uniform", "Leather Football")));
+		Assert.False(Calendar.ValidateSchedule(ScheduleRewarding("Gear - Cape", "Uniform 1")));
+	}
+
+	// A day without a challenge, which is not checked, then a day whose challenge gives the reward.
+	static Schedule ScheduleRewarding(string category, string name)
+	{
+		Schedule schedule = new Schedule();
+		Day plain = new Day();
+		plain.day = 1;
+		schedule.days.Add(plain);
+		Day rewarding = new Day();
+		rewarding.day = 2;
+		rewarding.challenge = new Challenge();
+		rewarding.challenge.prefabCategory = category;
+		rewarding.challenge.rewardName = name;
+		schedule.days.Add(rewarding);
+		return schedule;
+	}
+}
