@@ -13,9 +13,7 @@ public class AdTests : GameTest
 
 	public AdTests()
 	{
-		GameObject adManager = new GameObject { name = "AdManager" };
-		ads = adManager.AddComponent<AdManager>();
-		Game.Instance.Initialize();
+		ads = InitializeGame();
 		Game.Instance.SetupCloudService();
 		Game.Instance.CreatePlayer();
 		Game.Instance.Data.DoNotAllowSave = false;

@@ -28,10 +28,7 @@ public class CloudTests : GameTest
 		server.FailWithStatus = 0;
 		server.Configuration = null;
 		server.Data.Clear();
-		GameObject adManager = new GameObject();
-		adManager.name = "AdManager";
-		adManager.AddComponent<AdManager>();
-		Game.Instance.Initialize();
+		InitializeGame();
 		Assert.True(Game.Instance.SetupCloudService());
 		cloud = Game.Instance.CloudService;
 	}

@@ -15,10 +15,9 @@ public class EconomyTests : GameTest
 	// name: AdManager, the bubble control and the character.
 	void StartGame()
 	{
-		new GameObject { name = "AdManager" }.AddComponent<AdManager>();
 		new GameObject { name = "BubbleControl" }.AddComponent<BalloonReminder>();
 		new GameObject { name = "Character" };
-		Game.Instance.Initialize();
+		InitializeGame();
 		Game.Instance.CreatePlayer();
 		Game.Instance.Data.DoNotAllowSave = false;
 		player = Game.Instance.Player;

@@ -14,15 +14,31 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
-		EngineHost.Reset();
 		DataPath = Directory.CreateTempSubdirectory("game-tests").FullName;
-		EngineHost.PersistentDataPath = DataPath;
-		typeof(Zalvitor.Game).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Relaunch();
 		UnityEngine.Social.Active = null;
 		GooglePlayGames.PlayGamesPlatform.Instance.Reset();
 		UnityEngine.Purchasing.StoreStandIn.Reset();
 		NotificationService.Reset();
 		GameAnalyticsSDK.GameAnalytics.SentEvents.Clear();
+	}
+
+	// A new launch of the app on the same device: fresh engine and Game, same persistent data.
+	protected void Relaunch()
+	{
+		EngineHost.Reset();
+		EngineHost.PersistentDataPath = DataPath;
+		typeof(Zalvitor.Game).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	// What the menu's scene holds when the game is initialized: the AdManager object, then Game.Initialize.
+	protected static AdManager InitializeGame()
+	{
+		GameObject adManager = new GameObject();
+		adManager.name = "AdManager";
+		AdManager ads = adManager.AddComponent<AdManager>();
+		Zalvitor.Game.Instance.Initialize();
+		return ads;
 	}
 
 	public void Dispose()

@@ -8,10 +8,7 @@ public class ProgressTests : GameTest
 	// The game as the main menu starts it for a new player: data, scenes and items, then the player.
 	internal static Player StartGame()
 	{
-		GameObject ads = new GameObject();
-		ads.name = "AdManager";
-		ads.AddComponent<AdManager>();
-		Game.Instance.Initialize();
+		InitializeGame();
 		Game.Instance.CreatePlayer();
 		Game.Instance.Player.Day = 0;
 		return Game.Instance.Player;

@@ -8,22 +8,10 @@ using Zalvitor;
 
 public class SaveTests : GameTest
 {
-	// The menu scene's AdManager object, then Game.Initialize as MainMenu calls it.
 	static Game StartGame()
 	{
-		GameObject adManager = new GameObject();
-		adManager.name = "AdManager";
-		adManager.AddComponent<AdManager>();
-		Game.Instance.Initialize();
+		InitializeGame();
 		return Game.Instance;
-	}
-
-	// A new launch of the app on the same device: fresh engine and Game, same persistent data.
-	void Relaunch()
-	{
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = DataPath;
-		typeof(Game).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	string SavePath(string userId)

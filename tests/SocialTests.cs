@@ -18,9 +18,8 @@ public class SocialTests : GameTest
 	// service, and with a network the Play Games platform and its sign-in.
 	static void OpenMenu(bool online)
 	{
-		new GameObject { name = "AdManager" }.AddComponent<AdManager>();
 		new GameObject { name = "MainGameLogic" }.AddComponent<MainLogic>();
-		Game.Instance.Initialize();
+		InitializeGame();
 		Game.Instance.SetupCloudService();
 		if (online)
 		{
