@@ -10,7 +10,6 @@ public class ProgressTests : GameTest
 	{
 		InitializeGame();
 		Game.Instance.CreatePlayer();
-		Game.Instance.Player.Day = 0;
 		return Game.Instance.Player;
 	}
 
