@@ -76,7 +76,7 @@ public class Attachable : MonoBehaviour {
 
 
     /// <summary>
-    /// Touching an object whose ObjectData is of type Car releases this target and reports it as
+    /// Touching an object whose ObjectData is of type ETrajectile releases this target and reports it as
     /// completed.
     /// </summary>
     void OnCollisionEnter(Collision collision)

@@ -45,7 +45,9 @@ public class MainMenu : MonoBehaviour {
         get
         {
             if (cachedOnlineIndicator == null)
+            {
                 cachedOnlineIndicator = GameObject.Find("MenuCanvas/Buttons/LoginLayout/OnlineIndicator");
+            }
             return cachedOnlineIndicator;
         }
     }
@@ -728,14 +730,16 @@ public class MainMenu : MonoBehaviour {
         private void OnYesButton(GameObject button)
         {
             confirmationDialog.SetActive(false);
-            SetVisible(false);
 
+            // The cloud copy replaces the player before hiding pays the welcome-back bonus.
             if (useCloudData)
             {
                 menu.UseServerData();
+                SetVisible(false);
             }
             else
             {
+                SetVisible(false);
                 menu.UseLocalData();
             }
         }

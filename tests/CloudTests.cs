@@ -201,5 +201,15 @@ public class CloudTests : GameTest
 		EngineHost.RunFrames(55);
 		Assert.Equal(coins, Parse(server.Data[id]).Coins);
 		Assert.True(EngineHost.RunUntil(() => Parse(server.Data[id]).Coins == coins + 5, 10));
+
+		// Offline nothing is posted, and the local save goes on at each interval.
+		cloud.currentNetworkState = CloudService.NetworkState.EOffline;
+		for (int i = 0; i < 2; i++)
+		{
+			File.Delete(local);
+			Game.Instance.Player.AlterCoins(5);
+			Assert.True(EngineHost.RunUntil(() => File.Exists(local), 61));
+		}
+		Assert.Equal(coins + 5, Parse(server.Data[id]).Coins);
 	}
 }

@@ -152,6 +152,12 @@ public class SaveTests : GameTest
 		player.AddOwnedItem(ball);
 		player.SelectedTrajectile = ball;
 		player.ConsumeItem(ball);
+		// The uniform swap of ItemListDefinition.ItemSelected: the one taken off stays available.
+		ItemListDefinition uniform = game.GetItemByName("Uniform 1");
+		uniform.state = ItemListDefinition.ItemState.EInUse;
+		player.AddOwnedItem(uniform);
+		player.SelectedUniform.state = ItemListDefinition.ItemState.EAvailable;
+		player.SelectedUniform = uniform;
 		player.Day = 1;
 		game.SaveGameData();
 
@@ -169,7 +175,8 @@ public class SaveTests : GameTest
 		Assert.Equal("Leather Football", player.SelectedTrajectile.Name);
 		Assert.Equal(95f, player.SelectedTrajectile.Condition);
 		Assert.Equal("Sneakers (Black)", player.SelectedShoes.Name);
-		Assert.Equal("Uniform Default", player.SelectedUniform.Name);
+		Assert.Equal("Uniform 1", player.SelectedUniform.Name);
+		Assert.Equal(ItemListDefinition.ItemState.EAvailable, game.GetItemByName("Uniform Default").state);
 		Assert.False(player.dataChanged);
 		Assert.Equal(2, game.Data.GetLevelFromData(File.ReadAllText(SavePath(userId)), ref versionOk));
 	}

@@ -183,6 +183,10 @@ namespace Zalvitor
             {   
                 StartCoroutine("PostGameData");
             }
+            else if (restartAutoSaveTimer)
+            {
+                StartAutoSaveTimer();
+            }
         }
 
         public IEnumerator PostGameData()

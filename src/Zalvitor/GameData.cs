@@ -442,7 +442,7 @@ namespace Zalvitor
                         // Items whose name is not found in the category are dropped silently.
                         if (def != null)
                         {
-                            // A missing Condition defaults to 100 and a missing State to owned.
+                            // A missing Condition defaults to 100 and a missing State to available.
                             def.Condition = Util.ReadAttribute<float>(item, "Condition", 100);
                             def.Units = Util.ReadAttribute<int>(item, "Units", 0);
                             def.state = (ItemListDefinition.ItemState)Util.ReadAttribute<int>(item, "State", (int)ItemListDefinition.ItemState.EAvailable);

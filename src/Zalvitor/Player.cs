@@ -34,9 +34,9 @@ namespace Zalvitor
             {
                 foreach(ItemListDefinition item in category.items)
                 {
-                    // Items already available or unlocked start out owned; AddOwnedItem throws on
+                    // Items already in use, available or unlocked start out owned; AddOwnedItem throws on
                     // a duplicate name.
-                    if(item.state == ItemListDefinition.ItemState.EAvailable || item.state == ItemListDefinition.ItemState.EUnlocked)
+                    if(item.state == ItemListDefinition.ItemState.EInUse || item.state == ItemListDefinition.ItemState.EAvailable || item.state == ItemListDefinition.ItemState.EUnlocked)
                         AddOwnedItem(item);
                 }
             }
@@ -267,7 +267,7 @@ namespace Zalvitor
 
                 if (item != null)
                 {
-                    // The maximum always counts the full gain, so days not yet in the Normal state
+                    // The maximum always counts the full gain, so days not yet in the Passed state
                     // still lower the Skill and Power ratios.
                     cachedMaxSkillValue += item.accuracyGain;
                     if (dayState == Mark.State.Passed)
