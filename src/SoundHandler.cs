@@ -171,13 +171,13 @@ public class SoundHandler : MonoBehaviour {
 		}
 		
 		/// <summary>
-		/// Returns true when the dictionary entry should be removed. A faded stop reports removal
-		/// at once unless the source is reserved.
+		/// Returns true when the dictionary entry should be removed. A faded stop of the last player
+		/// reports removal at once unless the source is reserved.
 		/// </summary>
 		public bool stop(bool fadeOut = false)
 		{
 			numberOfPlayers --;
-			if (fadeOut)
+			if (fadeOut && numberOfPlayers == 0)
 			{
 				fadeIn = false;
 				this.fadeOut = true;

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using UnityEngine;
 using Zalvitor;
 using Xunit;
 
@@ -48,6 +50,24 @@ public class RulesTests : GameTest
 		vY = 3f;
 		GameMode.IterateParameters(1f, 0.05f, G, 1f, ref v, ref a, ref vY);
 		Assert.Equal(new[] { 1f, 2f, 3f }, new[] { v, a, vY });
+	}
+
+	[Fact]
+	public void HeaderLandsAtTheTappedHeight()
+	{
+		// A ball 1.8 m up meets the head; the player tapped 3 m up, 5 m ahead.
+		HeadCollisionHandler head = new GameObject().AddComponent<HeadCollisionHandler>();
+		head.Target = new Vector3(0f, 3f, 5f);
+		GameObject ball = new GameObject();
+		ball.AddComponent<ObjectData>().type = ObjectData.ObjectType.ETrajectile;
+		Rigidbody body = ball.AddComponent<Rigidbody>();
+		ball.transform.position = new Vector3(0f, 1.8f, 0f);
+		Collision hit = new Collision();
+		typeof(Collision).GetField("m_Collider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hit, ball.AddComponent<SphereCollider>());
+		typeof(HeadCollisionHandler).GetMethod("OnCollisionEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(head, new object[] { hit });
+
+		float t = 5f / body.velocity.z;
+		Assert.Equal(3f, 1.8f + body.velocity.y * t - G * t * t / 2, 2);
 	}
 
 	[Fact]

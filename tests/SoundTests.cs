@@ -26,11 +26,12 @@ public class SoundTests : GameTest
 		EngineHost.RunFrames(60);
 		Assert.Equal(1f, first.volume);
 
-		// A second play holds the loop once more, so one stop leaves it playing.
+		// A second play holds the loop once more, so one stop, even a faded one, leaves it playing.
 		sound.play("MenuMusic", 1.0f, true);
-		sound.stop("MenuMusic", true);
+		sound.stop("MenuMusic", true, true);
 		EngineHost.Frame();
 		Assert.True(first.isPlaying);
+		Assert.Equal(1f, first.volume);
 
 		sound.stop("MenuMusic", true, true);
 		EngineHost.RunFrames(50);

@@ -97,6 +97,12 @@ public class AnimationEventHandler : MonoBehaviour
         ml.OnKickEnded();
     }
 
+    // Character.OnGetUp takes the same event; the active mode's OnGetUp calls it again directly.
+    void OnGetUp()
+    {
+        ml.OnGetUp();
+    }
+
 
      
     void OnNormalIdleStarted()

@@ -179,7 +179,9 @@ namespace Zalvitor {
 		
 		
 		
-		// The exercise object is owned by this mode and destroyed on every deactivation.
+		// The exercise object is owned by this mode and destroyed on every deactivation; a placed
+		// gadget is unregistered first.
+		Game.Instance.RemoveFromAddedObjects(currentExerciseObject);
 		UnityEngine.Object.Destroy(currentExerciseObject);
 		
 		// idle timer

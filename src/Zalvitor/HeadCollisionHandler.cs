@@ -55,7 +55,7 @@ namespace Zalvitor
 			lastBall = od.gameObject;
 
 			Rigidbody ball = od.GetComponent<Rigidbody>();
-			ball.velocity = Character.CalculateVelocityToTarget(Target, Target.y, ball.transform.position, headerSpeed, false);
+			ball.velocity = Character.CalculateVelocityToTarget(Target, Target.y - ball.transform.position.y, ball.transform.position, headerSpeed, false);
 			ball.angularVelocity = Vector3.zero;
 
 			if (HeaderExecuted != null)

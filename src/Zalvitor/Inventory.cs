@@ -39,7 +39,7 @@ namespace Zalvitor {
 			this.inventory.SetActive(false);
 
 			var itemsPanel = this.inventory.transform.FindChild("ItemsPanel").gameObject;
-			// Handler removed again in Uninitialize, which looks the panel up by the same path.
+			// Handler removed again in Uninitialize, which finds the panel under the same hidden parent.
 			itemsPanel.GetComponent<ListEventHandler>().ItemsPanelHideCompleted += Inventory_ItemsPanelHideCompleted;
 
 			var menuButton = itemsPanel.transform.FindChild("MenuButton").gameObject;
@@ -60,8 +60,8 @@ namespace Zalvitor {
 		}
 
 		public void Uninitialize() {
-			var itemsPanel = GameObject.Find("HUD/Canvas/Training/Inventory/ItemsPanel" );
-			if (itemsPanel != null) {
+			if (this.inventory != null) {
+				var itemsPanel = this.inventory.transform.FindChild("ItemsPanel");
 				itemsPanel.GetComponent<ListEventHandler>().ItemsPanelHideCompleted -= Inventory_ItemsPanelHideCompleted;
 			}
 

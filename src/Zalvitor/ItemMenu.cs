@@ -60,9 +60,8 @@ namespace Zalvitor {
 		}
 
 		public void Uninitialize() {
-			var itemsPanel = GameObject.Find("HUD/Canvas/Training/ItemsPanel");
-			if (itemsPanel != null) {
-				itemsPanel.GetComponent<ListEventHandler>().ItemsPanelHideCompleted -= ItemMenu_ItemsPanelHideCompleted;
+			if (this.menu != null) {
+				this.menu.GetComponent<ListEventHandler>().ItemsPanelHideCompleted -= ItemMenu_ItemsPanelHideCompleted;
 			}
 
 			if (this.categoryList != null) {

@@ -175,6 +175,7 @@ namespace Zalvitor {
 					// The scene lookup uses the Level attribute; items whose level is not in
 					// SceneMap are not added to any scene.
 					data.skillUpgrade = Util.ReadAttribute(n, "SkillUpgrade", 0f);		// Will be paramaterised by dev for gear items and will be cost of usage for ball and drill item types
+					data.powerUpgrade = Util.ReadAttribute(n, "PowerUpgrade", 0f);
 
 					Scene scene;
 					if (Game.Instance.SceneMap.TryGetValue(data.Level, out scene))

@@ -170,6 +170,7 @@ namespace Zalvitor {
 
 		private void Input_RepExecuted(object sender, RepExecutedArguments e) {
 			NotifyRepExecuted(e.Count);
+			ml.OnBallKickUp();
 		}
 
 		private void Input_Progressed(object sender, ProgressedArguments e) {
