@@ -35,14 +35,14 @@ public class ProgressTests : GameTest
 		Assert.Equal(1, completions);
 
 		// The second day has no reward. With the first day passed, its 4 accuracy points (of the
-		// 44 of all days) count at two stars of three.
+		// 440 of all days) count at two stars of three.
 		player.Day = 1;
 		Day second = schedule.CurrentDay();
 		second.challenge.NumberOfStars = 3;
 		Assert.False(second.CompleteChallenge());
 		Assert.Equal(1100, player.Coins);
 		Assert.Equal(5, player.CurrentStarCount);
-		Assert.Equal(2f / 3f * 4f / 44f, player.Skill, 4);
+		Assert.Equal(2f / 3f * 4f / 440f, player.Skill, 4);
 	}
 
 	[Fact]

@@ -63,13 +63,15 @@ public class RulesTests : GameTest
 
 		// On the street's first day: the playground is passed, the street's first day is current
 		// and the stadium is locked, so only the playground's stars count. Its days give accuracy
-		// 4, 5, 5 and power 5, 4, 4, of 44 and 42 over all days.
+		// 4, 5, 5 and power 5, 4, 4, of 440 and 420 over all days.
 		player.CurrentSceneIndex = 1;
 		player.RecalculateSkillData();
-		Assert.Equal((4f + 5f * 2f / 3f) / 44f, player.Skill, 4);
-		Assert.Equal((5f + 4f * 2f / 3f) / 42f, player.Power, 4);
+		Assert.Equal((4f + 5f * 2f / 3f) / 440f, player.Skill, 4);
+		Assert.Equal((5f + 4f * 2f / 3f) / 420f, player.Power, 4);
 		Assert.Equal(11, player.CurrentStarCount);
-		Assert.Equal(27, player.MaxStarCount);
+		Assert.Equal(270, player.MaxStarCount);
+		// The HUD's maximum: the playground's 30 days, and today's, scored.
+		Assert.Equal(90 + 3, player.MaxStarCountFromStartToCurrentLevel);
 		Assert.Equal(1, changes);
 
 		player.RecalculateSkillData();

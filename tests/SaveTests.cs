@@ -27,7 +27,7 @@ public class SaveTests : GameTest
 		Assert.Equal(new[] { "playground_4", "street", "stadium" },
 			Enumerable.Range(0, game.GetNumberOfScenes()).Select(i => game.GetScene(i).UnityScene));
 		Scene street = game.SceneMap["Street"];
-		Assert.Equal(3, street.CalendarSchedule.days.Count);
+		Assert.Equal(30, street.CalendarSchedule.days.Count);
 		Day first = game.GetScene(0).CalendarSchedule.FirstDay();
 		Assert.Equal(1, first.day);
 		Assert.Equal(3, first.dailyTasks["Box (White)"].ProgressTarget);
