@@ -99,30 +99,4 @@ public class RulesTests : GameTest
 		player.DisablePersistentSkill();
 		Assert.Equal(skill * 0.1f + 0.1f, player.EffectiveSkill, 4);
 	}
-
-	[Fact]
-	public void ScheduleWhoseRewardIsNoItemOfItsCategoryIsRefused()
-	{
-		ProgressTests.StartGame();
-		Assert.True(Calendar.ValidateSchedule(ScheduleRewarding("Gear - Uniform", "Uniform 1")));
-		Assert.True(Calendar.ValidateSchedule(ScheduleRewarding("None", "Uniform 1")));
-		Assert.False(Calendar.ValidateSchedule(ScheduleRewarding("Gear - Uniform", "Leather Football")));
-		Assert.False(Calendar.ValidateSchedule(ScheduleRewarding("Gear - Cape", "Uniform 1")));
-	}
-
-	// A day without a challenge, which is not checked, then a day whose challenge gives the reward.
-	static Schedule ScheduleRewarding(string category, string name)
-	{
-		Schedule schedule = new Schedule();
-		Day plain = new Day();
-		plain.day = 1;
-		schedule.days.Add(plain);
-		Day rewarding = new Day();
-		rewarding.day = 2;
-		rewarding.challenge = new Challenge();
-		rewarding.challenge.prefabCategory = category;
-		rewarding.challenge.rewardName = name;
-		schedule.days.Add(rewarding);
-		return schedule;
-	}
 }

@@ -52,8 +52,10 @@ public class SaveTests : GameTest
 	{
 		Game game = StartGame();
 
+		// A day without a challenge, which is not checked, then a day whose challenge gives the reward.
 		Func<string, string, Schedule> withReward = (category, name) => {
 			Schedule schedule = new Schedule();
+			schedule.days.Add(new Day());
 			schedule.days.Add(new Day { challenge = new Challenge { prefabCategory = category, rewardName = name } });
 			return schedule;
 		};
