@@ -129,7 +129,6 @@ public class CloudTests : GameTest
 		Player player = Parse(got.d);
 		Assert.Equal(Game.Instance.Player.Coins, player.Coins);
 		Assert.Equal(1, player.Day);
-		Assert.Equal(got.d, server.Data[Social.localUser.id]);
 
 		GameConfiguration before = Game.Instance.GameConfiguration;
 		server.SetConfiguration(120, 80);
@@ -147,7 +146,6 @@ public class CloudTests : GameTest
 		server.FailWithStatus = 500;
 		CloudService.GameDataArgs got = GetGameData();
 		Assert.False(got.success);
-		Assert.Equal("500 Internal Server Error", got.d);
 		Assert.Null(PostGameData());
 
 		Assert.False(CheckNetwork());

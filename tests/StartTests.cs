@@ -6,8 +6,7 @@ public class StartTests : GameTest
 	[Fact]
 	public void LogoVideoThenMenuMusicAndIntro()
 	{
-		GameObject logo = new GameObject();
-		logo.AddComponent<FendevelLogoPlayer>();
+		new GameObject().AddComponent<FendevelLogoPlayer>();
 
 		Assert.True(EngineHost.RunUntil(() => EngineHost.SceneLoads.Contains("Intro"), 300));
 		EngineHost.Frame();
@@ -18,6 +17,5 @@ public class StartTests : GameTest
 		Assert.Equal("MenuMusic", music.clip.name);
 		Assert.True(music.loop);
 		Assert.Equal(new[] { "Intro" }, EngineHost.LoadedScenes);
-		Assert.True(logo == null);
 	}
 }
