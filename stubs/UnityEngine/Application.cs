@@ -24,10 +24,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { EngineHost.LoadScene(name, false); }
 		public static void LoadLevelAdditive(string name) { EngineHost.LoadScene(name, true); }
 
-		public static void Quit()
-		{
-			EngineHost.QuitRequested = true;
-			EngineHost.Quit();
-		}
+		public static void Quit() { EngineHost.Quit(); }
 	}
 }

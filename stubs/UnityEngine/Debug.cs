@@ -1,5 +1,4 @@
-// Stands in for UnityEngine.Debug: Log goes to EngineHost.Log (and the console when EngineHost.EchoLog); drawing does nothing.
-using System;
+// Stands in for UnityEngine.Debug: Log goes to EngineHost.Log; drawing does nothing.
 
 namespace UnityEngine
 {
@@ -7,9 +6,7 @@ namespace UnityEngine
 	{
 		public static void Log(object message)
 		{
-			string text = message != null ? message.ToString() : "Null";
-			EngineHost.Log.Add(text);
-			if (EngineHost.EchoLog) Console.WriteLine(text);
+			EngineHost.Log.Add(message != null ? message.ToString() : "Null");
 		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }

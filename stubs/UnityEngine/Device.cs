@@ -41,11 +41,7 @@ namespace UnityEngine
 		public static Touch[] touches = new Touch[0];
 		public static Vector3 mousePosition = Vector3.zero;
 
-		// Fed by EngineHost.MouseButtons.
-		public static bool GetMouseButton(int button)
-		{
-			bool[] buttons = EngineHost.MouseButtons;
-			return buttons != null && button >= 0 && button < buttons.Length && buttons[button];
-		}
+		// No mouse: no button is held.
+		public static bool GetMouseButton(int button) { return false; }
 	}
 }

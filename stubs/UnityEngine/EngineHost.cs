@@ -19,14 +19,10 @@ namespace UnityEngine
 
 		// Settings.
 		public static float DeltaTime = 1f / 30f;
-		public static int MovieFrames = 3;
 		public static string PersistentDataPath;
-		public static bool EchoLog;
-		public static bool[] MouseButtons = new bool[3];
 
 		// What happened.
 		public static int FrameCount { get; private set; }
-		public static bool QuitRequested;
 		public static int QualityLevel;
 		public static readonly List<string> Log = new List<string>();
 		public static readonly List<Exception> Errors = new List<Exception>(); // exceptions thrown by game code inside messages
@@ -58,12 +54,8 @@ namespace UnityEngine
 			s_SceneOrder.Clear();
 			s_MovieFramesLeft = 0;
 			DeltaTime = 1f / 30f;
-			MovieFrames = 3;
 			PersistentDataPath = null;
-			EchoLog = false;
-			MouseButtons = new bool[3];
 			FrameCount = 0;
-			QuitRequested = false;
 			QualityLevel = 0;
 			Log.Clear();
 			Errors.Clear();
@@ -389,12 +381,12 @@ namespace UnityEngine
 			}
 		}
 
-		// Handheld.PlayFullScreenMovie: focus goes while the movie plays and comes back MovieFrames frames later.
+		// Handheld.PlayFullScreenMovie: focus goes while the movie plays and comes back three frames later.
 		internal static void PlayMovie(string path)
 		{
 			MoviesPlayed.Add(path);
 			SetFocus(false);
-			s_MovieFramesLeft = Math.Max(1, MovieFrames);
+			s_MovieFramesLeft = 3;
 		}
 	}
 }
