@@ -1,4 +1,4 @@
-// Stand-in for the glow effect component (shaderGlow): keeps its settings and whether it is lit; draws nothing.
+// Stand-in for the glow effect component (shaderGlow): keeps its settings; draws nothing.
 using UnityEngine;
 
 public class shaderGlow : MonoBehaviour
@@ -26,16 +26,11 @@ public class shaderGlow : MonoBehaviour
 	public bool scaleGlow;
 	public bool noOcclusion;
 
-	/// <summary>Host side: whether the glow is switched on.</summary>
-	public bool IsLit { get; private set; }
-
 	public void lightOn()
 	{
-		IsLit = true;
 	}
 
 	public void lightOff()
 	{
-		IsLit = false;
 	}
 }

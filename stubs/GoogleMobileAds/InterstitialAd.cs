@@ -8,31 +8,20 @@ namespace GoogleMobileAds.Api
 		/// <summary>Host side: how many times an ad was shown, over all interstitials.</summary>
 		public static int ShowCount;
 
-		/// <summary>Host side: when set, every load fails with this message instead of loading.</summary>
-		public static string FailLoadsWith;
-
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 		public event EventHandler<EventArgs> OnAdOpening;
 		public event EventHandler<EventArgs> OnAdClosed;
 		public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-		public readonly string AdUnitId;
 		bool loaded;
 
 		public InterstitialAd(string adUnitId)
 		{
-			AdUnitId = adUnitId;
 		}
 
 		public void LoadAd(AdRequest request)
 		{
-			if (FailLoadsWith != null) {
-				loaded = false;
-				if (OnAdFailedToLoad != null)
-					OnAdFailedToLoad(this, new AdFailedToLoadEventArgs(FailLoadsWith));
-				return;
-			}
 			loaded = true;
 			if (OnAdLoaded != null)
 				OnAdLoaded(this, EventArgs.Empty);
@@ -57,13 +46,9 @@ namespace GoogleMobileAds.Api
 		}
 	}
 
+	// The blank ad always loads: nothing raises OnAdFailedToLoad.
 	public class AdFailedToLoadEventArgs : EventArgs
 	{
-		public string Message { get; private set; }
-
-		public AdFailedToLoadEventArgs(string message)
-		{
-			Message = message;
-		}
+		public string Message { get; }
 	}
 }

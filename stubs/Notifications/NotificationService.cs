@@ -13,9 +13,6 @@ public class NotificationService
 	/// <summary>Events created on this object, waiting for StartNotificationService.</summary>
 	public readonly List<NotificationParams> Created = new List<NotificationParams>();
 
-	public bool Initialized;
-	public string ActivityClassName;
-
 	/// <summary>Host side: forgets every scheduled event and stops the service.</summary>
 	public static void Reset()
 	{
@@ -25,12 +22,10 @@ public class NotificationService
 
 	public void Init()
 	{
-		Initialized = true;
 	}
 
 	public void SetActivityClassName(string name)
 	{
-		ActivityClassName = name;
 	}
 
 	public void CreateNotificationEvent(NotificationParams param)
@@ -62,7 +57,6 @@ public class NotificationParams
 {
 	public int Id;
 	public string Ticker;
-	public string Title;
 	public string Message;
 	public string SmallIcon;
 	public bool Vibrate;
@@ -76,7 +70,6 @@ public class NotificationParams
 	{
 		Id = id;
 		Ticker = ticker;
-		Title = title;
 		Message = message;
 		SmallIcon = smallIcon;
 	}
