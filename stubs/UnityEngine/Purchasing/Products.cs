@@ -5,20 +5,16 @@ namespace UnityEngine.Purchasing
 {
 	public enum ProductType
 	{
-		Consumable,
-		NonConsumable,
-		Subscription
+		Consumable
 	}
 
 	public class ProductDefinition
 	{
 		public string id { get; private set; }
-		public ProductType type { get; private set; }
 
-		public ProductDefinition(string id, ProductType type)
+		public ProductDefinition(string id)
 		{
 			this.id = id;
-			this.type = type;
 		}
 	}
 

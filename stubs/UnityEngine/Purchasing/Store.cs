@@ -6,27 +6,18 @@ namespace UnityEngine.Purchasing
 {
 	public enum InitializationFailureReason
 	{
-		PurchasingUnavailable,
-		NoProductsAvailable,
-		AppNotKnown
+		NoProductsAvailable
 	}
 
 	public enum PurchaseFailureReason
 	{
-		PurchasingUnavailable,
-		ExistingPurchasePending,
 		ProductUnavailable,
-		SignatureInvalid,
-		UserCancelled,
-		PaymentDeclined,
-		DuplicateTransaction,
-		Unknown
+		PaymentDeclined
 	}
 
 	public enum PurchaseProcessingResult
 	{
-		Complete,
-		Pending
+		Complete
 	}
 
 	public interface IPurchasingModule
@@ -40,7 +31,6 @@ namespace UnityEngine.Purchasing
 	public interface IStoreController
 	{
 		ProductCollection products { get; }
-		void InitiatePurchase(Product product);
 		void InitiatePurchase(string productId);
 	}
 
@@ -83,7 +73,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			products.Add(new ProductDefinition(id, type));
+			products.Add(new ProductDefinition(id));
 			return this;
 		}
 	}
@@ -165,13 +155,8 @@ namespace UnityEngine.Purchasing
 			{
 				Product product = products.WithID(productId);
 				if (product == null)
-					product = new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata("", ""), false);
-				InitiatePurchase(product);
-			}
-
-			public void InitiatePurchase(Product product)
-			{
-				if (product == null || !product.availableToPurchase || products.WithID(product.definition.id) == null) {
+					product = new Product(new ProductDefinition(productId), new ProductMetadata("", ""), false);
+				if (!product.availableToPurchase) {
 					listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
 					return;
 				}

@@ -3,21 +3,12 @@ using System;
 
 namespace UnityEngine.SocialPlatforms.Impl
 {
-	/// <summary>A user that signs in at once; id and userName are plain values the host may set.</summary>
+	/// <summary>A user that signs in at once.</summary>
 	public class LocalUser : ILocalUser
 	{
-		public const string DefaultId = "local-user";
-		public const string DefaultUserName = "Local Player";
-
-		public string id { get; set; }
-		public string userName { get; set; }
+		public string id { get { return "local-user"; } }
+		public string userName { get { return "Local Player"; } }
 		public bool authenticated { get; set; }
-
-		public LocalUser()
-		{
-			id = DefaultId;
-			userName = DefaultUserName;
-		}
 
 		public void Authenticate(Action<bool> callback)
 		{
@@ -29,8 +20,8 @@ namespace UnityEngine.SocialPlatforms.Impl
 
 	public class Achievement : IAchievement
 	{
-		public string id { get; set; }
-		public double percentCompleted { get; set; }
+		public string id { get; private set; }
+		public double percentCompleted { get; private set; }
 
 		public Achievement(string id, double percentCompleted)
 		{
@@ -41,12 +32,10 @@ namespace UnityEngine.SocialPlatforms.Impl
 
 	public class Score : IScore
 	{
-		public string leaderboardID { get; set; }
-		public long value { get; set; }
+		public long value { get; private set; }
 
-		public Score(string leaderboardID, long value)
+		public Score(long value)
 		{
-			this.leaderboardID = leaderboardID;
 			this.value = value;
 		}
 	}

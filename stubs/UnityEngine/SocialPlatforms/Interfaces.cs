@@ -28,13 +28,13 @@ namespace UnityEngine.SocialPlatforms
 
 	public interface IAchievement
 	{
-		string id { get; set; }
-		double percentCompleted { get; set; }
+		string id { get; }
+		double percentCompleted { get; }
 	}
 
 	public interface IScore
 	{
-		long value { get; set; }
+		long value { get; }
 	}
 }
 

@@ -20,30 +20,17 @@ namespace UnityEngine.SocialPlatforms
 		/// <summary>Host side: leaderboard id to the scores reported to it, in report order.</summary>
 		public readonly Dictionary<string, List<long>> Scores = new Dictionary<string, List<long>>();
 
-		/// <summary>Host side: how often the platform's own screens were asked for.</summary>
-		public int AchievementsUIShown, LeaderboardUIShown;
-
 		public ILocalUser localUser
 		{
 			get { return user; }
 		}
 
-		/// <summary>Host side: the local user, whose id and userName may be set.</summary>
-		public LocalUser User
-		{
-			get { return user; }
-		}
-
-		/// <summary>Host side: forgets what was reported and signs the user out, back to the default name and id.</summary>
+		/// <summary>Host side: forgets what was reported and signs the user out.</summary>
 		public virtual void Reset()
 		{
 			Achievements.Clear();
 			Scores.Clear();
-			AchievementsUIShown = 0;
-			LeaderboardUIShown = 0;
 			user.authenticated = false;
-			user.id = LocalUser.DefaultId;
-			user.userName = LocalUser.DefaultUserName;
 		}
 
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
@@ -85,19 +72,17 @@ namespace UnityEngine.SocialPlatforms
 			IScore[] result = new IScore[0];
 			List<long> list;
 			if (user.authenticated && Scores.TryGetValue(leaderboardID, out list))
-				result = list.OrderByDescending(v => v).Select(v => (IScore)new Score(leaderboardID, v)).ToArray();
+				result = list.OrderByDescending(v => v).Select(v => (IScore)new Score(v)).ToArray();
 			if (callback != null)
 				callback(result);
 		}
 
 		public void ShowAchievementsUI()
 		{
-			AchievementsUIShown++;
 		}
 
 		public void ShowLeaderboardUI()
 		{
-			LeaderboardUIShown++;
 		}
 	}
 }
