@@ -76,7 +76,6 @@ namespace UnityEngine
 
 	public enum WrapMode
 	{
-		Default = 0,
 		Loop = 2
 	}
 

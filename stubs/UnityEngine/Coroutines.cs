@@ -1,14 +1,10 @@
-// Stands in for UnityEngine.YieldInstruction, WaitForSeconds, WaitForEndOfFrame and Coroutine (run by EngineHost).
+// Stands in for UnityEngine.WaitForSeconds, WaitForEndOfFrame and Coroutine (run by EngineHost).
 using System.Collections;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
-	{
-	}
-
 	// Resumes the coroutine after the given seconds of scaled time.
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float m_Seconds;
 
@@ -16,12 +12,12 @@ namespace UnityEngine
 	}
 
 	// Resumes the coroutine at the end of the frame.
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 		public WaitForEndOfFrame() { }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour m_Owner;
 		internal IEnumerator m_Routine;

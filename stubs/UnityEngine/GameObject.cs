@@ -144,22 +144,21 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			List<T> found = new List<T>();
-			Collect(this, found, false, false);
+			Collect(this, found, false);
 			return found.ToArray();
 		}
 
 		public T GetComponentInChildren<T>()
 		{
-			T[] found = GetComponentsInChildren<T>(false);
+			T[] found = GetComponentsInChildren<T>();
 			return found.Length > 0 ? found[0] : default(T);
 		}
 
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		// Active objects only.
+		public T[] GetComponentsInChildren<T>()
 		{
 			List<T> found = new List<T>();
-			Collect(this, found, true, includeInactive);
+			Collect(this, found, true);
 			return found.ToArray();
 		}
 
@@ -175,14 +174,14 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		static void Collect<T>(GameObject go, List<T> found, bool children, bool includeInactive)
+		static void Collect<T>(GameObject go, List<T> found, bool children)
 		{
-			if (children && !includeInactive && !go.activeInHierarchy) return;
+			if (children && !go.activeInHierarchy) return;
 			foreach (Component c in go.m_Components)
 				if (!c.m_Destroyed && c is T) found.Add((T)(object)c);
 			if (!children) return;
 			foreach (Transform child in go.m_Transform.m_Children)
-				Collect(child.m_GameObject, found, true, includeInactive);
+				Collect(child.m_GameObject, found, true);
 		}
 
 		// By name, or by path "A/B/C" (a leading '/' means A is a root), among active scene objects.

@@ -3,23 +3,18 @@ namespace UnityEngine
 {
 	public struct Rect
 	{
-		float m_X;
-		float m_Y;
 		float m_Width;
 		float m_Height;
 
+		// Only the size is kept: nothing reads the position.
 		public Rect(float x, float y, float width, float height)
 		{
-			m_X = x;
-			m_Y = y;
 			m_Width = width;
 			m_Height = height;
 		}
 
 		public float width { get { return m_Width; } set { m_Width = value; } }
 		public float height { get { return m_Height; } set { m_Height = value; } }
-
-		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_X, m_Y, m_Width, m_Height); }
 	}
 
 	// An axis-aligned box given by its center and half size.
@@ -65,8 +60,6 @@ namespace UnityEngine
 			m_Extents = (hi - lo) * 0.5f;
 			m_Center = lo + m_Extents;
 		}
-
-		public override string ToString() { return string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents); }
 	}
 
 	public struct Ray
@@ -84,8 +77,6 @@ namespace UnityEngine
 		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 
 		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
-
-		public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", m_Origin, m_Direction); }
 	}
 
 	public struct Plane
@@ -127,7 +118,6 @@ namespace UnityEngine
 
 	public enum Space
 	{
-		World = 0,
-		Self = 1
+		World = 0
 	}
 }

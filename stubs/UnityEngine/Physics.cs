@@ -192,13 +192,8 @@ namespace UnityEngine
 
 	public struct ClothSphereColliderPair
 	{
-		public SphereCollider first;
-		public SphereCollider second;
-
 		public ClothSphereColliderPair(SphereCollider a)
 		{
-			first = a;
-			second = null;
 		}
 	}
 

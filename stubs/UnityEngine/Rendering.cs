@@ -10,27 +10,20 @@ namespace UnityEngine
 		public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 	}
 
+	// Its pixels are not kept: nothing is drawn.
 	public class Texture2D : Texture
 	{
-		int m_Width;
-		int m_Height;
-		Color[] m_Pixels;
-
 		// A blank placeholder (as Resources gives for missing art).
-		public Texture2D() : this(0, 0)
+		public Texture2D()
 		{
 		}
 
 		public Texture2D(int width, int height)
 		{
-			m_Width = width;
-			m_Height = height;
-			m_Pixels = new Color[width * height];
 		}
 
 		public void SetPixel(int x, int y, Color color)
 		{
-			m_Pixels[y * m_Width + x] = color;
 		}
 
 		public void Apply()
@@ -144,19 +137,12 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		float m_StartWidth = 1f;
-		float m_EndWidth = 1f;
-		Vector3[] m_Positions = new Vector3[2];
-
 		public void SetWidth(float start, float end)
 		{
-			m_StartWidth = start;
-			m_EndWidth = end;
 		}
 
 		public void SetPosition(int index, Vector3 position)
 		{
-			m_Positions[index] = position;
 		}
 	}
 
@@ -242,8 +228,6 @@ namespace UnityEngine
 
 	public enum FogMode
 	{
-		Linear = 1,
-		Exponential = 2,
 		ExponentialSquared = 3
 	}
 

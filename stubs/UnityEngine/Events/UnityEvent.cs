@@ -27,18 +27,11 @@ namespace UnityEngine.Events
 		}
 	}
 
+	// Nothing raises it here (a Toggle is not clicked): its listeners are not kept.
 	public class UnityEvent<T0>
 	{
-		List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
-
 		public void AddListener(UnityAction<T0> call)
 		{
-			m_Listeners.Add(call);
-		}
-
-		public void Invoke(T0 arg0)
-		{
-			foreach (UnityAction<T0> call in m_Listeners.ToArray()) call(arg0);
 		}
 	}
 }
