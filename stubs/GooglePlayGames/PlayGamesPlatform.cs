@@ -12,6 +12,10 @@ namespace GooglePlayGames
 
 		public static bool DebugLogEnabled { get; set; }
 
+		PlayGamesPlatform() : base("Local Player")
+		{
+		}
+
 		public static PlayGamesPlatform Instance
 		{
 			get

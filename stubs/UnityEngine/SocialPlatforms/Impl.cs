@@ -3,11 +3,18 @@ using System;
 
 namespace UnityEngine.SocialPlatforms.Impl
 {
-	/// <summary>A user that signs in at once.</summary>
+	/// <summary>A user that signs in at once, under the name its platform gives it.</summary>
 	public class LocalUser : ILocalUser
 	{
+		readonly string name;
+
+		public LocalUser(string userName)
+		{
+			name = userName;
+		}
+
 		public string id { get { return "local-user"; } }
-		public string userName { get { return "Local Player"; } }
+		public string userName { get { return name; } }
 		public bool authenticated { get; set; }
 
 		public void Authenticate(Action<bool> callback)

@@ -12,7 +12,17 @@ namespace UnityEngine.SocialPlatforms
 	/// </summary>
 	public class Local : ISocialPlatform
 	{
-		readonly LocalUser user = new LocalUser();
+		readonly LocalUser user;
+
+		/// <summary>Unity's local platform signs its user in as "Lerpz", the name the game checks for.</summary>
+		public Local() : this("Lerpz")
+		{
+		}
+
+		protected Local(string userName)
+		{
+			user = new LocalUser(userName);
+		}
 
 		/// <summary>Host side: achievement id to percentCompleted, as reported.</summary>
 		public readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
