@@ -181,6 +181,20 @@ public class SaveTests : GameTest
 		Assert.Equal(ItemListDefinition.ItemState.EAvailable, game.GetItemByName("Uniform Default").state);
 		Assert.False(player.dataChanged);
 		Assert.Equal(2, game.Data.GetLevelFromData(File.ReadAllText(SavePath(userId)), ref versionOk));
+
+		// Gear put on alone, with nothing else changed, is written too.
+		ItemListDefinition uniformDefault = game.GetItemByName("Uniform Default");
+		uniformDefault.state = ItemListDefinition.ItemState.EInUse;
+		player.SelectedUniform.state = ItemListDefinition.ItemState.EAvailable;
+		player.SelectedUniform = uniformDefault;
+		game.SaveGameData();
+
+		Relaunch();
+		game = StartGame();
+		game.UpdatePlayer(game.Data.LoadFrom(userId, ref versionOk));
+
+		Assert.Equal("Uniform Default", game.Player.SelectedUniform.Name);
+		Assert.Equal(ItemListDefinition.ItemState.EAvailable, game.GetItemByName("Uniform 1").state);
 	}
 
 	[Fact]

@@ -487,6 +487,7 @@ namespace Zalvitor
                 // Every selection change saves immediately and signals that effective skill may
                 // have moved.
                 selectedTrajectile = value; 
+                dataChanged = true;
                 Game.Instance.SaveGameData();
                 
                 if(EffectiveSkillChanged != null)
@@ -505,6 +506,7 @@ namespace Zalvitor
             set 
             { 
                 selectedShoes = value;
+                dataChanged = true;
                 Game.Instance.SaveGameData();
 
                 if(EffectiveSkillChanged != null)
@@ -520,6 +522,7 @@ namespace Zalvitor
             set 
             { 
                 selectedUniform = value;
+                dataChanged = true;
                 Game.Instance.SaveGameData();
             }
         }
@@ -532,6 +535,7 @@ namespace Zalvitor
             set
             {
                 selectedHat = value;
+                dataChanged = true;
                 Game.Instance.SaveGameData();
             }
         }
