@@ -213,10 +213,13 @@ public class SaveTests : GameTest
 
 		Relaunch();
 		game = StartGame();
+		// A passed day may have no daily tasks, as the save's writer allows.
+		game.GetScene(0).CalendarSchedule.FirstDay().dailyTasks = null;
 		bool versionOk = false;
 		game.UpdatePlayer(game.Data.LoadFrom(game.LatestUserInfo.UserId, ref versionOk));
 
 		// Earlier scenes and earlier days are passed: challenges won, tasks done.
+		Assert.True(game.GetScene(0).CalendarSchedule.FirstDay().IsCompleted);
 		Day playgroundLast = game.GetScene(0).CalendarSchedule.LastDay();
 		Assert.True(playgroundLast.challenge.IsCompleted);
 		Assert.True(playgroundLast.IsTaskListCompleted);
@@ -231,6 +234,11 @@ public class SaveTests : GameTest
 		Assert.False(street.days[2].challenge.IsCompleted);
 		Assert.False(game.GetScene(2).CalendarSchedule.FirstDay().IsCompleted);
 		Assert.Equal(2, game.Player.CurrentStarCount);
+		Assert.Equal(32, game.Data.GetLevelFromData(File.ReadAllText(SavePath(game.LatestUserInfo.UserId)), ref versionOk));
+
+		// A save that fails part way, here on a day past the calendar's end, keeps the last one.
+		game.Player.Day = street.days.Count;
+		Assert.Throws<ArgumentOutOfRangeException>(() => game.SaveGameData());
 		Assert.Equal(32, game.Data.GetLevelFromData(File.ReadAllText(SavePath(game.LatestUserInfo.UserId)), ref versionOk));
 	}
 

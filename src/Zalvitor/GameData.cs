@@ -162,16 +162,17 @@ namespace Zalvitor
 
         public void SaveTo(Player player_, string filePath)
         {
+            string xmldoc = GenerateXML(player_);
+
+            //write to file system, beside the old file first, so a failed write keeps it
+            byte[] data = new UTF8Encoding(true).GetBytes(xmldoc);
+            FileHandle.WriteAllBytes(filePath + ".tmp", data);
+
             if (File.Exists(filePath) == true)
             {
                 File.Delete(filePath);
             }
-
-            string xmldoc = GenerateXML(player_);
-
-            //write to file system
-            byte[] data = new UTF8Encoding(true).GetBytes(xmldoc);
-            FileHandle.WriteAllBytes(filePath, data);
+            File.Move(filePath + ".tmp", filePath);
         }
 
         public Player LoadFrom(string userId, ref bool versionOk)
@@ -218,16 +219,17 @@ namespace Zalvitor
             // Same file name pattern as LoadFrom, so a save here is what LoadFrom reads for this
             // user.
             string filePath = Application.persistentDataPath + '/' + Game.Instance.LatestUserInfo.UserId + "_wts.xml";
+            string xml_data = GenerateXML(player);
+            //save xml data to file system, first beside the old file, which a failed write keeps
+            byte[] data = new UTF8Encoding(true).GetBytes(xml_data);
+            FileHandle.WriteAllBytes(filePath + ".tmp", data);
+
             if (File.Exists(filePath))
             {
                 //delete old file
                 File.Delete(filePath);
             }
-
-            string xml_data = GenerateXML(player);
-            //save xml data to file system
-            byte[] data = new UTF8Encoding(true).GetBytes(xml_data);
-            FileHandle.WriteAllBytes(filePath, data);
+            File.Move(filePath + ".tmp", filePath);
         }
 
 
@@ -404,9 +406,12 @@ namespace Zalvitor
                                         day.challenge.IsCompleted = true;
                                     }
 
-                                    foreach (var dailyTask in day.dailyTasks.Values)
+                                    if (day.dailyTasks != null)
                                     {
-                                        dailyTask.Reinitialize(dailyTask.ProgressTarget, dailyTask.ProgressTarget);
+                                        foreach (var dailyTask in day.dailyTasks.Values)
+                                        {
+                                            dailyTask.Reinitialize(dailyTask.ProgressTarget, dailyTask.ProgressTarget);
+                                        }
                                     }
                                 }
 

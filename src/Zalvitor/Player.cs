@@ -253,7 +253,7 @@ namespace Zalvitor
 
         private void CalculateSkillValuesFromDay(int sceneIndex, int dayIndex, Day day)
         {
-            if (day.challenge == null)
+            if (day.challenge == null || day.dailyTasks == null)
                 return;
 
             Mark.State dayState = GameData.GetDayState(this, sceneIndex, dayIndex);
