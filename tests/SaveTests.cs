@@ -22,7 +22,18 @@ public class SaveTests : GameTest
 	[Fact]
 	public void GameDataLoadsScenesItemsAndCalendars()
 	{
-		Game game = StartGame();
+		// On a device whose numbers take a decimal comma, the data's decimal points read the same.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+		Game game;
+		try
+		{
+			game = StartGame();
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 
 		Assert.Equal(new[] { "playground_4", "street", "stadium" },
 			Enumerable.Range(0, game.GetNumberOfScenes()).Select(i => game.GetScene(i).UnityScene));
@@ -37,6 +48,7 @@ public class SaveTests : GameTest
 		Assert.Equal(Category.Type.EBalls, game.GetItemByName("Old Football").category);
 		Assert.Equal(ItemListDefinition.ItemState.EInUse, game.GetItemByName("Uniform Default").state);
 		Assert.Equal(2, game.GetItemByName("Water bottle").NumberOfAdsToWatchToPurchase);
+		Assert.Equal(0.05f, game.GetItemByName("Leather Football").WearingPercentange);
 		// A reward unlocks at its day's level, 30 levels per scene.
 		Assert.Equal(1, game.GetItemByName("Uniform 1").LevelNeededToUnlock);
 		Assert.Equal(31, game.GetItemByName("Leather Football").LevelNeededToUnlock);

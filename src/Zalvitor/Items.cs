@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using System.Xml;
 
@@ -190,8 +191,8 @@ namespace Zalvitor {
 					data.HasCardReward = ( Util.ReadAttribute(n, "RewardCard", "False").ToUpper() == "TRUE");
 
 					data.category = category.GetType(); // type
-					data.EnergyIncrease = (float)Convert.ToDouble(energyIncrease != "None" ? energyIncrease : "0.0");
-					data.EnergyDecrease = (float)Convert.ToDouble(energyDecrease != "None" ? energyDecrease : "0.0");
+					data.EnergyIncrease = (float)Convert.ToDouble(energyIncrease != "None" ? energyIncrease : "0.0", CultureInfo.InvariantCulture);
+					data.EnergyDecrease = (float)Convert.ToDouble(energyDecrease != "None" ? energyDecrease : "0.0", CultureInfo.InvariantCulture);
 
 					// Unrecognised state text leaves the field at its default enum value.
 					String state = Util.ReadAttribute(n, "State", "LOCKED").ToUpper();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using GameAnalyticsSDK;
 using System.Xml;
@@ -122,10 +123,10 @@ namespace Zalvitor
 
         public static T ReadAttribute<T>(XmlNode child, string name, T defaultValue)
         {
-            // The default round-trips through ToString. Convert.ChangeType uses the current
-            // culture and throws FormatException on text it cannot parse.
-            string valueString = ReadAttribute(child, name, defaultValue.ToString());
-            object value = Convert.ChangeType(valueString, typeof(T));
+            // The default round-trips through ToString. Numbers are read in the invariant culture,
+            // as WriteAttribute writes them, and text that cannot be parsed throws FormatException.
+            string valueString = ReadAttribute(child, name, Convert.ToString(defaultValue, CultureInfo.InvariantCulture));
+            object value = Convert.ChangeType(valueString, typeof(T), CultureInfo.InvariantCulture);
             return (T)value; 
         }
 
@@ -137,7 +138,7 @@ namespace Zalvitor
         }
 
         public static void WriteAttribute<T>(XmlDocument doc, XmlNode node, string attribute, T value) {
-            WriteAttribute(doc, node, attribute, value.ToString());
+            WriteAttribute(doc, node, attribute, Convert.ToString(value, CultureInfo.InvariantCulture));
         }
 
         /// <summary>
