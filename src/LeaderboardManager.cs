@@ -205,8 +205,13 @@ public class LeaderboardManager
                 {
                     foreach (IScore score in scores)
                     {
-                        // Only the first returned score is checked, and the local value rises to
-                        // it but never drops.
+                        // The board holds every player's scores: only the first of the local
+                        // user's own is checked, and the local value rises to it but never drops.
+                        if (score.userID != Social.localUser.id)
+                        {
+                            continue;
+                        }
+
                         if (score.value > kvp.Value.score)
                         {
                             kvp.Value.score = score.value;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -5,6 +6,7 @@ using System.Xml;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using UnityEngine.SocialPlatforms.Impl;
 using Xunit;
 using Zalvitor;
 
@@ -181,6 +183,27 @@ public class SocialTests : GameTest
 		Dictionary<string, XmlElement> saved = Saved("_lbs.dat");
 		Assert.Equal(6, saved.Count);
 		Assert.Equal(new[] { "53", "20", "0" }, new[] { Kicks, Stars, PushUps }.Select(id => saved[id].GetAttribute("Score")));
+	}
+
+	// Unity's local platform whose boards, as real ones do, hold another player's score above the user's.
+	class BoardWithRival : Local, ISocialPlatform
+	{
+		void ISocialPlatform.LoadScores(string leaderboardID, Action<IScore[]> callback)
+		{
+			callback(new IScore[] { new Score(900, "rival"), new Score(5, localUser.id) });
+		}
+	}
+
+	[Fact]
+	public void LeaderboardsTakeOnlyTheUsersOwnScoreFromTheBoard()
+	{
+		OpenMenu(true);
+		Social.Active = new BoardWithRival();
+		Social.localUser.Authenticate(null);
+		Game.Instance.LeaderboardManager.Initialize();
+		Game.Instance.LeaderboardManager.TriggerEvent(LeaderboardManager.LeaderboardEvent.ETrajectileKicked);
+
+		Assert.Equal(new long[] { 6 }, ((Local)Social.Active).Scores[Kicks]);
 	}
 
 	[Fact]

@@ -40,10 +40,12 @@ namespace UnityEngine.SocialPlatforms.Impl
 	public class Score : IScore
 	{
 		public long value { get; private set; }
+		public string userID { get; private set; }
 
-		public Score(long value)
+		public Score(long value, string userID)
 		{
 			this.value = value;
+			this.userID = userID;
 		}
 	}
 }

@@ -35,6 +35,7 @@ namespace UnityEngine.SocialPlatforms
 	public interface IScore
 	{
 		long value { get; }
+		string userID { get; }
 	}
 }
 

@@ -76,13 +76,13 @@ namespace UnityEngine.SocialPlatforms
 				callback(ok);
 		}
 
-		/// <summary>The board's scores in rank order, the highest first.</summary>
+		/// <summary>The board's scores in rank order, the highest first, all the user's own.</summary>
 		public void LoadScores(string leaderboardID, Action<IScore[]> callback)
 		{
 			IScore[] result = new IScore[0];
 			List<long> list;
 			if (user.authenticated && Scores.TryGetValue(leaderboardID, out list))
-				result = list.OrderByDescending(v => v).Select(v => (IScore)new Score(v)).ToArray();
+				result = list.OrderByDescending(v => v).Select(v => (IScore)new Score(v, user.id)).ToArray();
 			if (callback != null)
 				callback(result);
 		}
