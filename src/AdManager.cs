@@ -256,6 +256,8 @@ public class AdManager : MonoBehaviour
         if (handleInterstitialFailedToLoad)
         {
             handleInterstitialFailedToLoad = false;
+            // The failed ad is dropped, so RequestFullScreenAd requests a new one.
+            interstitial = null;
 
             StartAdDelayTimer();
             // These returns skip the rest of this frame, so purchase and gift flags are handled on

@@ -74,6 +74,21 @@ public class AdTests : GameTest
 	}
 
 	[Fact]
+	public void InterstitialThatFailedToLoadIsRequestedAgain()
+	{
+		SetOnline(true);
+		InterstitialAd.FailNextLoad = true;
+		ads.Initialize();
+		int shown = InterstitialAd.ShowCount;
+
+		// Once the delay has run out, the first call requests a new ad and the next shows it.
+		EngineHost.RunFrames(AdManager.AD_DELAY_DURATION);
+		ads.RequestFullScreenAd();
+		ads.RequestFullScreenAd();
+		Assert.Equal(shown + 1, InterstitialAd.ShowCount);
+	}
+
+	[Fact]
 	public void GiftVideosComeWhenTheirTimerRunsOut()
 	{
 		// The HUD's gift button, last left disabled.

@@ -1,4 +1,4 @@
-// Stand-in for the Google Mobile Ads plugin's interstitial: it loads a blank ad and "shows" it at once.
+// Stand-in for the Google Mobile Ads plugin's interstitial: it loads a blank ad, or fails a load the host side asks to fail, and "shows" it at once.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -7,6 +7,9 @@ namespace GoogleMobileAds.Api
 	{
 		/// <summary>Host side: how many times an ad was shown, over all interstitials.</summary>
 		public static int ShowCount;
+
+		/// <summary>Host side: the next load, only that one, fails instead of loading.</summary>
+		public static bool FailNextLoad;
 
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -22,6 +25,12 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
+			if (FailNextLoad) {
+				FailNextLoad = false;
+				if (OnAdFailedToLoad != null)
+					OnAdFailedToLoad(this, new AdFailedToLoadEventArgs());
+				return;
+			}
 			loaded = true;
 			if (OnAdLoaded != null)
 				OnAdLoaded(this, EventArgs.Empty);
@@ -46,7 +55,7 @@ namespace GoogleMobileAds.Api
 		}
 	}
 
-	// The blank ad always loads: nothing raises OnAdFailedToLoad.
+	// A failed load, as FailNextLoad asks for; the blank ad gives no message.
 	public class AdFailedToLoadEventArgs : EventArgs
 	{
 		public string Message { get; }
