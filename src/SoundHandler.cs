@@ -172,7 +172,8 @@ public class SoundHandler : MonoBehaviour {
 		
 		/// <summary>
 		/// Returns true when the dictionary entry should be removed. A faded stop of the last player
-		/// reports removal at once unless the source is reserved.
+		/// reports removal at once unless the source is reserved, and releases a reserved source to
+		/// the pool once the fade is over.
 		/// </summary>
 		public bool stop(bool fadeOut = false)
 		{
@@ -181,7 +182,9 @@ public class SoundHandler : MonoBehaviour {
 			{
 				fadeIn = false;
 				this.fadeOut = true;
-				return Reserved == false;
+				bool removeFromDict = Reserved == false;
+				Reserved = false;
+				return removeFromDict;
 			}
 			else if (numberOfPlayers == 0)
 			{

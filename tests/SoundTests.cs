@@ -82,5 +82,16 @@ public class SoundTests : GameTest
 		sound.play("RobotMotor1", 1.0f, true);
 		Assert.Equal("RobotMotor1", sources[0].clip.name);
 		Assert.True(sources[0].isPlaying);
+
+		// A faded stop gives it back too, once the fade is over: one of the next two loops takes it.
+		lift = sound.PreparePlayback("WeightLiftLoop");
+		lift.playLoop(1.0f);
+		Assert.Equal("WeightLiftLoop", sources[2].clip.name);
+		lift.stop(true);
+		Assert.True(EngineHost.RunUntil(() => !sources[2].isPlaying, 110));
+		EngineHost.Frame();
+		sound.play("RobotMotor2", 1.0f, true);
+		sound.play("RoboticBeep", 1.0f, true);
+		Assert.Contains(sources[2].clip.name, new[] { "RobotMotor2", "RoboticBeep" });
 	}
 }
