@@ -134,8 +134,9 @@ public class ItemListDefinition
                 createButton = false;
             }
 		}
-		else if (category == Category.Type.EHats)
+		else if (category == Category.Type.EHats && (state == ItemState.EAvailable || state == ItemState.EInUse))
 		{
+			// As with the other wearables, only an available hat, or the one in use, is selected.
 			// Remove existing hat.
 			if (Game.Instance.Player.SelectedHat != null)
 			{
@@ -166,8 +167,7 @@ public class ItemListDefinition
 		{
 			Debug.Log(state);
 			Debug.Log(Condition);
-			// Shoes with zero condition cannot be equipped, yet the thresholds below are still
-			// reset and the wearing UI refreshed.
+			// Shoes with zero condition cannot be equipped, and then nothing changes.
 			if (state == ItemState.EAvailable && Condition > 0.0f)
 			{
 				// Set existing item to be available (still).
@@ -180,14 +180,14 @@ public class ItemListDefinition
 				Game.Instance.Player.SelectedShoes.ApplyStateToUI();
 				
 				Game.Instance.Player.ApplyShoes(character.gameObject, Material, TargetNode);
+
+				// Reset thresholds based on selected shoe.
+				Game.Instance.BalloonReminder.ResetShoesThresholds(this);
+
+				GameMode.UpdateWearingUI();
+
+				wearingChanged = true;
 			}
-
-			// Reset thresholds based on selected shoe.
-			Game.Instance.BalloonReminder.ResetShoesThresholds(this);
-
-            GameMode.UpdateWearingUI();
-
-			wearingChanged = true;
             createButton = false;
 		}
 		else if (category == Category.Type.EBalls)
