@@ -12,6 +12,7 @@ public static class MD5Hash
 		// hash bytes
 		MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 		byte[] hashBytes = md5.ComputeHash(bytes);
+		md5.Clear();
 
 		// Convert the hash bytes to a string (base 16)
 		string hashString = "";

@@ -172,7 +172,7 @@ namespace Zalvitor
                 if (gameDataReceived != null)
                 {
                     GameDataArgs gdas = new GameDataArgs(data, true);
-                    gameDataReceived(data, gdas);
+                    gameDataReceived(this, gdas);
                 }
             }
         }
