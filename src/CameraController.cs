@@ -20,8 +20,11 @@ public class CameraController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // Stays idle until Execute enables it.
-        this.enabled = false;    
+        // Stays idle until Execute enables it; a move that Execute asked for before Start goes on.
+        if (camera == null)
+        {
+            this.enabled = false;    
+        }
     }
 
     // Update is called once per frame

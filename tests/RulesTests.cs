@@ -71,6 +71,19 @@ public class RulesTests : GameTest
 	}
 
 	[Fact]
+	public void CameraMoveAskedForBeforeStartIsMade()
+	{
+		// Execute right after the component is added, before its Start: 10 m at 10 m/s.
+		Camera camera = new GameObject().AddComponent<Camera>();
+		GameObject target = new GameObject();
+		target.transform.position = new Vector3(0f, 0f, 10f);
+		new GameObject().AddComponent<CameraController>().Execute(camera, new GameObject().transform, target.transform, 10f);
+
+		EngineHost.RunFrames(40);
+		Assert.Equal(10f, camera.transform.position.z, 3);
+	}
+
+	[Fact]
 	public void SkillAndPowerCountTheStarsOfPassedDaysOnly()
 	{
 		Player player = ProgressTests.StartGame();
