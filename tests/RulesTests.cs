@@ -71,6 +71,27 @@ public class RulesTests : GameTest
 	}
 
 	[Fact]
+	public void BallFasterThanTheBreakSpeedBreaksTheObject()
+	{
+		// A breakable object with no parent to inform, hit at 12 m/s (it breaks above 10).
+		GameObject bench = new GameObject();
+		bench.name = "Bench";
+		SplitHandler split = bench.AddComponent<SplitHandler>();
+		split.prefab = new GameObject();
+		GameObject ball = new GameObject();
+		ball.SetActive(false); // out of the frame loop: its ObjectData looks for the scene's logic
+		ball.AddComponent<ObjectData>().type = ObjectData.ObjectType.ETrajectile;
+		Collision hit = new Collision();
+		typeof(Collision).GetField("m_Collider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hit, ball.AddComponent<SphereCollider>());
+		typeof(Collision).GetField("m_RelativeVelocity", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hit, new Vector3(0f, 0f, 12f));
+		typeof(SplitHandler).GetMethod("OnCollisionEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(split, new object[] { hit });
+
+		EngineHost.RunFrames(5);
+		Assert.True(bench == null);
+		Assert.NotNull(GameObject.Find("Bench"));
+	}
+
+	[Fact]
 	public void CameraMoveAskedForBeforeStartIsMade()
 	{
 		// Execute right after the component is added, before its Start: 10 m at 10 m/s.

@@ -49,6 +49,10 @@ namespace Zalvitor
 							splitController.CreateBrokenPrefab();
 						}
 					}
+					else
+					{
+						CreateBrokenPrefab();
+					}
 				}
 			}
 		}
