@@ -66,6 +66,11 @@ public class ArrowRenderer : MonoBehaviour {
         if (start != null && end != null)
         {
 
+            // The mesh of the last frame is released before drawLine makes the new one.
+            if (mesh != null)
+            {
+                Destroy(mesh);
+            }
             mesh = null;
 
             var peak = peakY;

@@ -105,6 +105,21 @@ public class RulesTests : GameTest
 	}
 
 	[Fact]
+	public void ArrowReleasesTheMeshOfTheFrameBefore()
+	{
+		ArrowRenderer arrow = new GameObject().AddComponent<ArrowRenderer>();
+		arrow.start = new GameObject();
+		arrow.end = new GameObject();
+		arrow.end.transform.position = new Vector3(0f, 0f, 5f);
+		EngineHost.Frame();
+		Mesh first = arrow.GetComponent<MeshFilter>().mesh;
+
+		EngineHost.Frame();
+		Assert.True(first == null);
+		Assert.Equal(64, arrow.GetComponent<MeshFilter>().mesh.vertices.Length);
+	}
+
+	[Fact]
 	public void SkillAndPowerCountTheStarsOfPassedDaysOnly()
 	{
 		Player player = ProgressTests.StartGame();
