@@ -392,7 +392,7 @@ public void UninitializePlaygroundCoreComponents()
     private void Awake()
     {
         UnityEngine.Debug.Log("WSC Awake: " + DateTime.Now);
-        SoundHandler handler = Game.Instance.SoundHandler;
+        soundHandler = Game.Instance.SoundHandler;
     }
 
     IEnumerator InitializeGame()
@@ -487,9 +487,10 @@ public void UninitializePlaygroundCoreComponents()
             challengeButton.SetActive(false);
         }
 
-        // These are added without the playground guard. Calling StartMiniGame twice, or after the
-        // full initialization already added ESceneLoad, throws in Dictionary.Add because of the
-        // duplicate key.
+        // These are added without the playground guard, so the ESceneLoad of the full
+        // initialization and the EMiniGames of an earlier mini-game are replaced first.
+        RemoveGameMode(GameMode.GameState.ESceneLoad);
+        RemoveGameMode(GameMode.GameState.EMiniGames);
         AddGameMode(GameMode.GameState.ESceneLoad, new SceneLoadMode());
         AddGameMode(GameMode.GameState.EMiniGames, new MiniGamesMode());
 
