@@ -91,8 +91,8 @@ namespace Zalvitor
 			ActiveState = MiniGameState.ESplash;
 			
 			currentMiniGame = minigames[MiniGameType.EKeepieUppie];
-			// Starts loading here; entering EInProgress calls startGame again, so load runs a
-			// second time.
+			// Starts loading here, during the splash; entering EInProgress leaves a game that is
+			// still loading to go on.
 			startGame( currentMiniGame );
 
 			splash = Game.Instance.PopupManager.MiniGameRoot.transform.FindChild("Splash").gameObject;
@@ -276,7 +276,7 @@ namespace Zalvitor
 					// set Swipe state MouseDown pos, to wait for new swipe 
 					swipeState = SwipeState.ESwipeNotStarted;
 
-					if (currentMiniGame != null)
+					if (currentMiniGame != null && currentMiniGame.CurrentState != MiniGame.State.Loading)
 					{
 						startGame( currentMiniGame );
 					}
