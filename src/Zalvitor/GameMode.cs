@@ -741,7 +741,7 @@ namespace Zalvitor
             float a = vY * vY / (gravityConstant * gravityConstant);
             // With vY and the height difference, c is the flight time (vY + √(vY² − 2g·h)) / g;
             // spinAmount uses half of it.
-            float b = 2.0f * (direction.y - currentShootingSpot.transform.position.y) / gravityConstant;
+            float b = 2.0f * direction.y / gravityConstant;
             float c = vY / gravityConstant + UnityEngine.Mathf.Sqrt (a - b);
 
             // Linear in skill: 0 gives MinimumSpinForce, 1 gives MaximumSpinForce.
