@@ -72,6 +72,7 @@ namespace Zalvitor
 		public override void OnModeActivated()
 		{
 			base.OnModeActivated();
+			stopShooting = false;
 			Game.Instance.Player.TrajectileChanged += Player_TrajectileChanged;
 
 			GameObject countUI = trainingUI.transform.Find("Count").gameObject;

@@ -147,6 +147,8 @@ namespace Zalvitor
         public void FinishExercise()
         {
             GameMode.exerciseUI.SetActive(false);
+            GameObject count = GameMode.trainingUI.transform.Find("Count").gameObject;
+            count.SetActive(true);
             character.CurrentExercise.RepExecuted -= Exercise_RepExecuted;
             character.CurrentExercise.Progressed -= Exercise_Progressed;
             character.StopExercise();
