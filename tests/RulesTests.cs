@@ -71,6 +71,55 @@ public class RulesTests : GameTest
 	}
 
 	[Fact]
+	public void BallFasterThanTheBreakSpeedBreaksTheObject()
+	{
+		// A breakable object with no parent to inform, hit at 12 m/s (it breaks above 10).
+		GameObject bench = new GameObject();
+		bench.name = "Bench";
+		SplitHandler split = bench.AddComponent<SplitHandler>();
+		split.prefab = new GameObject();
+		GameObject ball = new GameObject();
+		ball.SetActive(false); // out of the frame loop: its ObjectData looks for the scene's logic
+		ball.AddComponent<ObjectData>().type = ObjectData.ObjectType.ETrajectile;
+		Collision hit = new Collision();
+		typeof(Collision).GetField("m_Collider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hit, ball.AddComponent<SphereCollider>());
+		typeof(Collision).GetField("m_RelativeVelocity", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hit, new Vector3(0f, 0f, 12f));
+		typeof(SplitHandler).GetMethod("OnCollisionEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(split, new object[] { hit });
+
+		EngineHost.RunFrames(5);
+		Assert.True(bench == null);
+		Assert.NotNull(GameObject.Find("Bench"));
+	}
+
+	[Fact]
+	public void CameraMoveAskedForBeforeStartIsMade()
+	{
+		// Execute right after the component is added, before its Start: 10 m at 10 m/s.
+		Camera camera = new GameObject().AddComponent<Camera>();
+		GameObject target = new GameObject();
+		target.transform.position = new Vector3(0f, 0f, 10f);
+		new GameObject().AddComponent<CameraController>().Execute(camera, new GameObject().transform, target.transform, 10f);
+
+		EngineHost.RunFrames(40);
+		Assert.Equal(10f, camera.transform.position.z, 3);
+	}
+
+	[Fact]
+	public void ArrowReleasesTheMeshOfTheFrameBefore()
+	{
+		ArrowRenderer arrow = new GameObject().AddComponent<ArrowRenderer>();
+		arrow.start = new GameObject();
+		arrow.end = new GameObject();
+		arrow.end.transform.position = new Vector3(0f, 0f, 5f);
+		EngineHost.Frame();
+		Mesh first = arrow.GetComponent<MeshFilter>().mesh;
+
+		EngineHost.Frame();
+		Assert.True(first == null);
+		Assert.Equal(64, arrow.GetComponent<MeshFilter>().mesh.vertices.Length);
+	}
+
+	[Fact]
 	public void SkillAndPowerCountTheStarsOfPassedDaysOnly()
 	{
 		Player player = ProgressTests.StartGame();
