@@ -44,7 +44,7 @@ drill.SetCurrentDistance(distanceToGround);
 				ballKicked = false;
 				// An unlimited drill keeps -1 here, so it always allows another shot; the drill
 				// ends only when the count reaches exactly 0.
-				if (drill.numberOfBallsToUse > 0)
+				if (drill.numberOfBallsToUse != 0)
 				{
 					miniGamesMode.AllowShooting();
 				}

@@ -132,6 +132,7 @@ public class Drill : MonoBehaviour
 		scoreLabel = scoreboardGo.GetComponent<Text>();
 		scoreLabel.text = "0";
 		
+		totalScore = 0;
 		Completed = false;
 
 		// Must run before the quantity label is filled, or the label would show the previous
@@ -158,6 +159,11 @@ public class Drill : MonoBehaviour
 
 	public void OnBallOnGround()
 	{
+		if (numberOfBallsToUse == -1)
+		{
+			return;
+		}
+
 		UpdateNumberOfBalls();
 	}
 

@@ -121,4 +121,59 @@ public class RulesTests : GameTest
 		player.DisablePersistentSkill();
 		Assert.Equal(skill * 0.1f + 0.1f, player.EffectiveSkill, 4);
 	}
+
+	// The drill screen's mode, recording when the drill ends.
+	class DrillEnd : MiniGamesMode
+	{
+		public int Completions;
+		public override void OnDrillCompleted() { Completions++; }
+	}
+
+	// A distance drill's ball kicked range metres from the shooting spot: it flies, then stops.
+	static void KickToRest(Drill drill, MiniGamesMode mode, float range)
+	{
+		GameObject ball = new GameObject();
+		ball.transform.position = new Vector3(0f, 0f, range);
+		Rigidbody body = ball.AddComponent<Rigidbody>();
+		body.velocity = Vector3.forward;
+		DistanceGameLogic logic = ball.AddComponent<DistanceGameLogic>();
+		logic.drill = drill;
+		logic.SetMiniGameModeIf(mode);
+		EngineHost.Frame();
+		body.velocity = Vector3.zero;
+		EngineHost.Frame();
+	}
+
+	[Fact]
+	public void DistanceDrillGoesOnWhenUnlimitedEndsWithTheLastBallAndScoresEachRoundFromZero()
+	{
+		GameObject ui = new GameObject();
+		foreach (string[] path in new[] { new[] { "Scoreboard", "Score" }, new[] { "Timeboard", "Time" } })
+		{
+			GameObject board = new GameObject { name = path[0] };
+			board.transform.parent = ui.transform;
+			GameObject label = new GameObject { name = path[1] };
+			label.transform.parent = board.transform;
+			label.AddComponent<UnityEngine.UI.Text>();
+		}
+		new GameObject { name = "GroundTargetShootingSpot" }.transform.parent = new GameObject { name = "Scene" }.transform;
+		Drill drill = new GameObject().AddComponent<Drill>();
+		drill.type = Drill.Type.EDistanceGame;
+		drill.ballQuantity = Drill.BallQuantity.EUnlimited;
+		drill.SetDrillUI(ui, null);
+		DrillEnd mode = new DrillEnd();
+
+		KickToRest(drill, mode, 4f);
+		Assert.Equal(4f, drill.totalScore, 3);
+		Assert.Equal(0, mode.Completions);
+
+		// The next round has five balls.
+		drill.ballQuantity = Drill.BallQuantity.E5Balls;
+		drill.Reset();
+		for (int i = 0; i < 5; i++)
+			drill.OnBallKicked();
+		KickToRest(drill, mode, 2.5f);
+		Assert.Equal(2.5f, drill.totalScore, 3);
+		Assert.Equal(1, mode.Completions);
+	}
 }
