@@ -18,6 +18,11 @@ public class BallLauncherExerciseMode : ExerciseModeBase
     {
         bool retVal = base.OnModeDeactivated ();
 
+        if (this.currentTask != null)
+        {
+            this.currentTask.Finished -= CurrentTask_Finished;
+        }
+
         //controls when the swiping is enabled, current state should be set disabled
         var shootTargetShake = GameMode.shootTarget.GetComponent<Shake> ();
         shootTargetShake.enabled = true;

@@ -33,6 +33,8 @@ namespace Zalvitor
 
 		public override void StartExercise(Animator animator, GameObject gameObject)
 		{
+			base.StartExercise(animator, gameObject);
+
 			Debug.Log("ExerciseBallLauncher.StartExercise");
 
 			// Must run before input.Start, because input is created here.

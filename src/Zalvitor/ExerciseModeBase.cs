@@ -207,8 +207,8 @@ namespace Zalvitor {
 		OnExerciseProgress(0.0f);
 		OnExerciseReps(0);
 		
-		// This adds a second handler next to the one Start attached, so each rep can be reported
-		// twice.
+		// Any handler that Start attached is taken off first, so each rep is reported once.
+		character.CurrentExercise.RepExecuted -= Exercise_RepExecuted;
 		character.CurrentExercise.RepExecuted += Exercise_RepExecuted;
 	}
 	
