@@ -29,6 +29,7 @@ namespace Zalvitor
 		private GameObject placementUIDynamic;
 		private GameObject menu;
 		private GameObject inventory;
+		private GameObject storyBox;
 		private DrillEndFrame drillEndFrame;
 		private Boolean cancelEnabled = false;
 		private Boolean drillCompleted = false;
@@ -51,7 +52,7 @@ namespace Zalvitor
 			inventory = GameObject.Find( "HUD/Canvas/Training/Inventory" );
 			inventory.SetActive(false);
 			GameObject hud = GameObject.Find ("HUD");
-			GameObject storyBox = hud.transform.FindChild("Canvas/Training/Calendar").gameObject;
+			storyBox = hud.transform.FindChild("Canvas/Training/Calendar").gameObject;
 			storyBox.SetActive(false);
 			// OnModeDeactivated reactivates these panels through the stored references, because a
 			// later Find could not reach them.
@@ -193,6 +194,7 @@ namespace Zalvitor
 			//enable shooting
 			shootingAllowed = true;
 			drillCompleted = false;
+			drillCompletedWaitKickEnded = false;
 
 			//destroy old trajectiles
 			foreach(GameObject trajectile in trajectiles)
@@ -466,6 +468,7 @@ namespace Zalvitor
 			placementUIRoot.SetActive(true);
 			menu.SetActive(true);
 			inventory.SetActive( true );
+			storyBox.SetActive( true );
 
 			GameObject.Destroy(drillObject);
 
