@@ -10,7 +10,8 @@ public class FendevelLogoPlayer : MonoBehaviour
     {
         EVideoNotStarted,
         EVideoPlaying,
-        EVideoCompleted
+        EVideoCompleted,
+        EIntroScheduled
     }
 
     private Phase m_phase;
@@ -44,6 +45,7 @@ public class FendevelLogoPlayer : MonoBehaviour
                 break;
             case Phase.EVideoCompleted:
                 Invoke("LoadIntro", 0.2f);
+                m_phase = Phase.EIntroScheduled;
                 break;
         }
 

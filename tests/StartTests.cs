@@ -18,4 +18,18 @@ public class StartTests : GameTest
 		Assert.True(music.loop);
 		Assert.Equal(new[] { "Intro" }, EngineHost.LoadedScenes);
 	}
+
+	[Fact]
+	public void IntroIsLoadedOnceThoughASlowFrameFollowsTheVideo()
+	{
+		new GameObject().AddComponent<FendevelLogoPlayer>();
+
+		// The video ends on the fourth frame; four frames later, before the 0.2 s delay is over,
+		// one frame takes half a second.
+		EngineHost.RunFrames(8);
+		EngineHost.DeltaTime = 0.5f;
+		EngineHost.Frame();
+
+		Assert.Equal(new[] { "Intro" }, EngineHost.SceneLoads);
+	}
 }
