@@ -66,12 +66,12 @@ public class LoadingScreen : MonoBehaviour {
 	void Update () {
 
         // Fade out background
-		if (FadeDirection == Direction.FadeIn && alpha < 1f) {
+		if (FadeDirection == Direction.FadeIn) {
 			// Each fade takes one second: alpha moves by frame time, so at 60 fps it takes about
 			// 60 frames.
 			alpha = Mathf.Clamp(alpha + Time.deltaTime, 0f, 1f);
-            // Clamp makes alpha land exactly on 1, so this equality test holds. Clearing Action
-            // makes the callback run only once.
+            // Clamp makes alpha land exactly on 1, so this equality test holds, also for a Show
+            // while already shown. Clearing Action makes the callback run only once.
             if (alpha == 1f && null != Action)
             {
                 Action();
@@ -79,7 +79,7 @@ public class LoadingScreen : MonoBehaviour {
             }
 		}
         // Fade in background
-		if (FadeDirection == Direction.FadeOut && alpha > 0f) {
+		if (FadeDirection == Direction.FadeOut) {
 			alpha = Mathf.Clamp(alpha - Time.deltaTime, 0f, 1f);
             if (alpha == 0f && null != Action)
             {

@@ -121,4 +121,21 @@ public class RulesTests : GameTest
 		player.DisablePersistentSkill();
 		Assert.Equal(skill * 0.1f + 0.1f, player.EffectiveSkill, 4);
 	}
+
+	[Fact]
+	public void LoadingScreenCallsBackThoughAlreadyShownOrHidden()
+	{
+		new GameObject().AddComponent<LoadingScreen>();
+		int calls = 0;
+		LoadingScreen.Hide(() => calls++);
+		EngineHost.Frame();
+		Assert.Equal(1, calls);
+
+		// Shown after a second of fading in, then shown again.
+		LoadingScreen.Show("playground", () => calls++);
+		EngineHost.RunFrames(31);
+		LoadingScreen.Show("playground", () => calls++);
+		EngineHost.Frame();
+		Assert.Equal(3, calls);
+	}
 }
