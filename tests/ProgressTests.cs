@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Zalvitor;
 using Xunit;
 
@@ -11,6 +12,23 @@ public class ProgressTests : GameTest
 		InitializeGame();
 		Game.Instance.CreatePlayer();
 		return Game.Instance.Player;
+	}
+
+	// The object at path under root, made as needed (a screen's part of its scene).
+	static GameObject Child(GameObject root, string path)
+	{
+		Transform t = root.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = t.Find(name);
+			if (child == null)
+			{
+				child = new GameObject { name = name }.transform;
+				child.parent = t;
+			}
+			t = child;
+		}
+		return t.gameObject;
 	}
 
 	[Fact]
@@ -88,5 +106,29 @@ public class ProgressTests : GameTest
 		Assert.False(day.IsCompleted);
 		day.challenge.IsCompleted = true;
 		Assert.True(day.IsCompleted);
+	}
+
+	[Fact]
+	public void LevelSelectorOpensScenesUpToThePlayersOwn()
+	{
+		StartGame();
+		GameObject frame = new GameObject { name = "LevelSelectionFrame" };
+		foreach (string button in new[] { "Level/NextButton", "Level/PrevButton", "Level/AcceptButton", "ButtonLayout/ExitButton" })
+			Child(frame, button).AddComponent<Button>();
+		Child(frame, "Level/LevelItem/Image").AddComponent<Image>();
+		Child(frame, "Level/LevelItem/Lock");
+		Child(frame, "Level/Description");
+		Child(new GameObject { name = "MenuCanvas" }, "PopupDimLayer");
+		LevelSelector selector = new LevelSelector(null, frame, null);
+
+		// On the street, the street can be played and the stadium after it is locked.
+		Game.Instance.Player.CurrentSceneIndex = 1;
+		Game.Instance.ActiveSceneIndex = 1;
+		selector.SetVisible(true);
+		Assert.True(Child(frame, "Level/AcceptButton").activeSelf);
+		Assert.False(Child(frame, "Level/LevelItem/Lock").activeSelf);
+		Child(frame, "Level/NextButton").GetComponent<Button>().onClick.Invoke();
+		Assert.False(Child(frame, "Level/AcceptButton").activeSelf);
+		Assert.True(Child(frame, "Level/LevelItem/Lock").activeSelf);
 	}
 }

@@ -122,9 +122,9 @@ namespace Zalvitor
 
       int sceneIndex = Game.Instance.GetSceneIndex(scene);
 
-      // Only scenes below the player's CurrentSceneIndex are playable; that scene itself and those
-      // after it show the lock and hide Accept. With CurrentSceneIndex 2, scenes 0 and 1 are open.
-      if (sceneIndex >= Game.Instance.Player.CurrentSceneIndex) {
+      // Scenes up to the player's CurrentSceneIndex are playable; those after it show the lock and
+      // hide Accept. With CurrentSceneIndex 2, scenes 0, 1 and 2 are open.
+      if (sceneIndex > Game.Instance.Player.CurrentSceneIndex) {
         this.lockImage.SetActive(true);
         this.acceptButton.SetActive(false);
       }
