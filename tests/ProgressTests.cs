@@ -131,4 +131,26 @@ public class ProgressTests : GameTest
 		Assert.False(Child(frame, "Level/AcceptButton").activeSelf);
 		Assert.True(Child(frame, "Level/LevelItem/Lock").activeSelf);
 	}
+
+	[Fact]
+	public void TopBarSkillAnimationEndsAsTheCountersDo()
+	{
+		Player player = StartGame();
+		GameObject info = new GameObject { name = "Info" };
+		foreach (string text in new[] { "Layout/CoinStatus/Text", "Layout/CashStatus/Text", "QuickStats/Stars/Text", "QuickStats/Energy/Text", "QuickStats/Skill/Text" })
+			Child(info, text).AddComponent<Text>();
+		Child(info, "QuickStats/Energy/Icon/Mask/Value").AddComponent<RectTransform>();
+		Child(info, "QuickStats/Energy").AddComponent<Animator>();
+		Animation skill = Child(info, "QuickStats/Skill").AddComponent<Animation>();
+		TopBar bar = new TopBar(info);
+
+		// A change of energy shows the persistent skill: from 0 % to 80 %, an animation of 2.5 seconds.
+		player.EnablePersistentSkill(0.8f);
+		player.Nrg = 50f;
+		bar.Update(2f);
+		Assert.True(skill.IsPlaying("CoinUp"));
+		bar.Update(1f);
+		Assert.False(skill.IsPlaying("CoinUp"));
+		bar.Dispose();
+	}
 }

@@ -115,11 +115,17 @@ namespace Zalvitor
             if(root.activeSelf)
             {
                 foreach(var animation in animations) {
-                    if(animation.IsRunning && animation.UpdateText) {
+                    if(animation.IsRunning) {
                         float TIME = 2.5f;
 
                         animation.Elapsed += time;
                         float value = Mathf.Clamp(animation.Elapsed / TIME, 0, 1);
+
+                        // Animations without text (skill, stars) end after the same time.
+                        if(!animation.UpdateText) {
+                            animation.IsRunning = value < 1;
+                            continue;
+                        }
 
                         // The displayed text is parsed back, so it must stay a plain integer or
                         // Convert throws.
@@ -129,8 +135,6 @@ namespace Zalvitor
                             animation.Text.text = updatedText.ToString();
                         }
 
-                        // Animations without text (skill, stars) are skipped above, so they keep
-                        // running until StopAllAnimations.
                         if(updatedText == animation.Target) {
                             animation.IsRunning = false;
                         }
