@@ -234,6 +234,11 @@ namespace Zalvitor
         /// sees. The "CoinUp" clip loops until StopAnimation.
         /// </summary>
         private void StartAnimation(FieldAnimation animation, bool sound = true) {
+            // A newer count on the same counter takes over from one still running.
+            foreach(var running in this.animations.Where(x => x.Root == animation.Root).ToList()) {
+                StopAnimation(running);
+            }
+
             Animation anim = animation.Root.GetComponent<Animation>();
             if(anim != null) {
                 anim["CoinUp"].wrapMode = WrapMode.Loop;
