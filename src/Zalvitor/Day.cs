@@ -86,18 +86,22 @@ namespace Zalvitor{
 
 			title.transform.FindChild("Level").GetComponent<Text>().text = currentLevel.ToString();
 
-            foreach (KeyValuePair<string, Task> entry in this.dailyTasks)
+            // A day without a task list (dailyTasks null) has no tasks to show.
+            if (this.dailyTasks != null)
             {
-
-                if (!entry.Value.Completed)
+                foreach (KeyValuePair<string, Task> entry in this.dailyTasks)
                 {
 
-                    if (GameMode.tasks != null)
+                    if (!entry.Value.Completed)
                     {
-                        GameMode.tasks.AddTask(entry.Value);
-                    }
-                }
 
+                        if (GameMode.tasks != null)
+                        {
+                            GameMode.tasks.AddTask(entry.Value);
+                        }
+                    }
+
+                }
             }
 
 
@@ -118,7 +122,10 @@ namespace Zalvitor{
                 foreach (Task task in challenge.Tasks)
                 {
 
-                    GameMode.tasks.AddChallengeTask(task);
+                    if (GameMode.tasks != null)
+                    {
+                        GameMode.tasks.AddChallengeTask(task);
+                    }
 
                 }
             }
