@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Collections.Generic;
 using System.Xml.Serialization;
 
 namespace Zalvitor {
@@ -20,6 +21,7 @@ namespace Zalvitor {
         private Quaternion playerRotation = Quaternion.identity;
         private Vector3 playerScale = new Vector3(1.0f, 1.0f, 1.0f);
         private bool restorePlayerTransformation = false;
+        private List<Rigidbody> playerBodies = new List<Rigidbody>();
 
 		/// <summary>
 		/// Looks up the popup frame by name, so the "RewardPopup" object must be active in the
@@ -272,9 +274,7 @@ namespace Zalvitor {
                         this.restorePlayerTransformation = false;
                     }
                 }
-                else {
-                    // This branch also runs when item is null, and item.category is read without a
-                    // check.
+                else if (item != null) {
                     UnlockItemPopup.UnlockItem(item);
 
                     if(item.category == Category.Type.EShoes) {
@@ -298,6 +298,11 @@ namespace Zalvitor {
                         this.restorePlayerTransformation = false;
                     }
                 }
+                else {
+                    // A reward name missing from its category shows the coin model.
+                    this.rewardObject = GameObject.Instantiate(Resources.Load("CoinReward")) as GameObject;
+                    this.restorePlayerTransformation = false;
+                }
             } else {
                 this.rewardObject = GameObject.Instantiate(Resources.Load("CoinReward")) as GameObject;
                 this.restorePlayerTransformation = false;
@@ -307,33 +312,36 @@ namespace Zalvitor {
             // "ItemNearFieldObject".
             GameObject container = itemnearfull.transform.FindChild(NEAR_FIELD_CONTAINER_OBJECT_NAME).gameObject;
 
-            // Disable logic in reward object.
-            GoalAttacher[] goalAttachers = rewardObject.GetComponentsInChildren<GoalAttacher>();
-            foreach (GoalAttacher goalAttacher in goalAttachers) {
-                // Initialize is called before disabling, presumably so child setup still happens
-                // even though Update will not run.
-                goalAttacher.Initialize();
-                goalAttacher.enabled = false;
-            }
+            // Disable logic in reward object. The player keeps its own, as it goes back to play
+            // when the popup closes.
+            if (!this.restorePlayerTransformation) {
+                GoalAttacher[] goalAttachers = rewardObject.GetComponentsInChildren<GoalAttacher>();
+                foreach (GoalAttacher goalAttacher in goalAttachers) {
+                    // Initialize is called before disabling, presumably so child setup still happens
+                    // even though Update will not run.
+                    goalAttacher.Initialize();
+                    goalAttacher.enabled = false;
+                }
 
-            Cloth[] cloths = rewardObject.GetComponentsInChildren<Cloth>();
-            foreach (Cloth cloth in cloths) {
-                cloth.enabled = false;
-            }
+                Cloth[] cloths = rewardObject.GetComponentsInChildren<Cloth>();
+                foreach (Cloth cloth in cloths) {
+                    cloth.enabled = false;
+                }
 
-            PointGameLogic[] pointGameLogics = rewardObject.GetComponentsInChildren<PointGameLogic>();
-            foreach (PointGameLogic pointGameLogic in pointGameLogics) {
-                pointGameLogic.enabled = false;
-            }
+                PointGameLogic[] pointGameLogics = rewardObject.GetComponentsInChildren<PointGameLogic>();
+                foreach (PointGameLogic pointGameLogic in pointGameLogics) {
+                    pointGameLogic.enabled = false;
+                }
 
-            ParticleSystem[] particleSystems = rewardObject.GetComponentsInChildren<ParticleSystem>();
-            foreach (ParticleSystem particleSystem in particleSystems) {
-                GameObject.Destroy(particleSystem);
-            }
+                ParticleSystem[] particleSystems = rewardObject.GetComponentsInChildren<ParticleSystem>();
+                foreach (ParticleSystem particleSystem in particleSystems) {
+                    GameObject.Destroy(particleSystem);
+                }
 
-            HoleLogic[] holes = rewardObject.GetComponentsInChildren<HoleLogic>();
-            foreach (HoleLogic holeLogic in holes) {
-                holeLogic.gameObject.SetActive(false);
+                HoleLogic[] holes = rewardObject.GetComponentsInChildren<HoleLogic>();
+                foreach (HoleLogic holeLogic in holes) {
+                    holeLogic.gameObject.SetActive(false);
+                }
             }
 
             // Disable physics simulation.
@@ -342,8 +350,13 @@ namespace Zalvitor {
             
             Rigidbody[] rigidbodies = rewardObject.GetComponentsInChildren<Rigidbody>();
             // Kinematic bodies stop gravity and collisions from moving the preview, including the
-            // player when the player is shown.
+            // player when the player is shown; the player's moving bodies are kept to move again
+            // on close.
+            this.playerBodies.Clear();
             foreach (Rigidbody rigidbody in rigidbodies) {
+                if (this.restorePlayerTransformation && !rigidbody.isKinematic) {
+                    this.playerBodies.Add(rigidbody);
+                }
                 rigidbody.isKinematic = true;
             }
 
@@ -375,17 +388,20 @@ namespace Zalvitor {
             
             if (camera != null) {
                 if (this.rewardObject != null) {
-                    GameObject itemnearfull = camera.transform.FindChild(NEAR_FIELD_OBJECT_NAME).gameObject;
+                    Transform itemnearfull = camera.transform.FindChild(NEAR_FIELD_OBJECT_NAME);
                     
                     if (itemnearfull != null) {
                         this.rewardObject.transform.parent = null;
 
-                        GameObject.Destroy(itemnearfull);
+                        GameObject.Destroy(itemnearfull.gameObject);
 
                         if (this.restorePlayerTransformation) {
                             this.rewardObject.transform.position = this.playerPosition;
                             this.rewardObject.transform.rotation = this.playerRotation;
                             this.rewardObject.transform.localScale = this.playerScale;
+                            foreach (Rigidbody rigidbody in this.playerBodies) {
+                                rigidbody.isKinematic = false;
+                            }
                         }
                         else {
                             GameObject.Destroy(this.rewardObject);
