@@ -317,6 +317,7 @@ public abstract class ItemList
 		{
 			menuButton.GetComponent<Button>().onClick.RemoveListener(MenuButtonToggle);
 		}
+		sceneInputCapturePanel.GetComponent<Button>().onClick.RemoveListener(HideItemsPanel);
 		
 		Categories = null;
 		// Unsubscribe so a later hide animation cannot call back into this destroyed list.
