@@ -235,13 +235,12 @@ namespace Zalvitor
 
 			foreach (ConditionThreshold threshold in trajectileWearingThresholds) {
 				// Only the first newly reached level fires per call; a level that was used is
-				// released once the value is back at or above it, so it can fire again after a
-				// refill.
+				// released once the value is back above it, so it can fire again after a refill.
 				if (!threshold.used && trajectile.Condition <= threshold.value) {
 					threshold.used = true;
 					trajectileWornRequest = true;
 					break;
-				} else if (threshold.used && trajectile.Condition >= threshold.value) {
+				} else if (threshold.used && trajectile.Condition > threshold.value) {
 					threshold.used = false;
 				}
 			}
@@ -262,7 +261,7 @@ namespace Zalvitor
 					threshold.used = true;
 					shoesWornRequest = true;
 					break;
-				} else if (threshold.used && shoes.Condition >= threshold.value) {
+				} else if (threshold.used && shoes.Condition > threshold.value) {
 					threshold.used = false;
 				}
 			}
@@ -285,7 +284,7 @@ namespace Zalvitor
 					threshold.used = true;
 					energyRunningOutRequest = true;
 					break;
-				} else if (threshold.used && energy >= threshold.value) {
+				} else if (threshold.used && energy > threshold.value) {
 					threshold.used = false;
 				}
 			}
