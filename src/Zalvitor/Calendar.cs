@@ -300,7 +300,7 @@ namespace Zalvitor
             else if (day.challenge != null)
             {
                 challengeView.SetActive(true);
-                challengeImage.GetComponent<Image>().sprite = Resources.Load<Sprite>(Game.Instance.ActiveScene.Icon);
+                challengeImage.GetComponent<Image>().sprite = Resources.Load<Sprite>(day.challenge.icon);
                 challengeRewardText.GetComponent<Text>().text = day.challenge.rewardInCoins.ToString();
                 Description = day.challenge.description;
 
