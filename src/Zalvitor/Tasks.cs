@@ -167,6 +167,7 @@ namespace Zalvitor
             }
 
             taskMapping.Clear();
+            buttonMapping.Clear();
         }
 
         /// <summary>
