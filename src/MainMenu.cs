@@ -237,9 +237,9 @@ public class MainMenu : MonoBehaviour {
     /// </summary>
     void Awake()
     {
-        // ApplicationStarted is true only on the first entry after launch, which is when the menu
-        // music starts. Later returns to the menu take the else branch and only recheck the
-        // network.
+        // ApplicationStarted is true only on the first entry after launch, when the logo player has
+        // already started the menu music. Later returns to the menu start it again here, and take
+        // the else branch below, which only rechecks the network.
         if (!Game.Instance.ApplicationStarted)
         {
             Game.Instance.SoundHandler.play("MenuMusic", 1.0f, true, true);
