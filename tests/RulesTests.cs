@@ -225,4 +225,21 @@ public class RulesTests : GameTest
 		Assert.Equal(2.5f, drill.totalScore, 3);
 		Assert.Equal(1, mode.Completions);
 	}
+
+	[Fact]
+	public void LoadingScreenCallsBackThoughAlreadyShownOrHidden()
+	{
+		new GameObject().AddComponent<LoadingScreen>();
+		int calls = 0;
+		LoadingScreen.Hide(() => calls++);
+		EngineHost.Frame();
+		Assert.Equal(1, calls);
+
+		// Shown after a second of fading in, then shown again.
+		LoadingScreen.Show("playground", () => calls++);
+		EngineHost.RunFrames(31);
+		LoadingScreen.Show("playground", () => calls++);
+		EngineHost.Frame();
+		Assert.Equal(3, calls);
+	}
 }
