@@ -219,17 +219,7 @@ namespace Zalvitor
             // Same file name pattern as LoadFrom, so a save here is what LoadFrom reads for this
             // user.
             string filePath = Application.persistentDataPath + '/' + Game.Instance.LatestUserInfo.UserId + "_wts.xml";
-            string xml_data = GenerateXML(player);
-            //save xml data to file system, first beside the old file, which a failed write keeps
-            byte[] data = new UTF8Encoding(true).GetBytes(xml_data);
-            FileHandle.WriteAllBytes(filePath + ".tmp", data);
-
-            if (File.Exists(filePath))
-            {
-                //delete old file
-                File.Delete(filePath);
-            }
-            File.Move(filePath + ".tmp", filePath);
+            SaveTo(player, filePath);
         }
 
 
