@@ -1,4 +1,3 @@
-using Stores;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Stores;
 
 /// <summary>
 /// Yes/no dialog asking whether to start the tutorial. It is built hidden.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using UnityEngine.UI;
-using Stores;
 
 namespace Zalvitor
 {

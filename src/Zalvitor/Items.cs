@@ -4,7 +4,6 @@ using System.Globalization;
 using UnityEngine;
 using System.Xml;
 
-using Stores;
 using Zalvitor;
 
 namespace Zalvitor {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zalvitor;
-using Zalvitor.ParentLockModes;
 using System.Linq;
 using System.Collections.Generic;
 

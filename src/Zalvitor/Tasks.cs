@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Stores;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
