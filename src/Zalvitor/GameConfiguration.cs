@@ -100,33 +100,33 @@ namespace Zalvitor
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<GameConfig></GameConfig>");
 
-            XmlNode musRoot = doc.CreateNode(XmlNodeType.Element, "Version", string.Empty);
+            XmlNode versionNode = doc.CreateNode(XmlNodeType.Element, "Version", string.Empty);
 
             XmlAttribute majorAtt = doc.CreateAttribute("Major");
             majorAtt.InnerText = CURRENT_MAJOR_XMLVERSION.ToString();
-            musRoot.Attributes.Append(majorAtt);
+            versionNode.Attributes.Append(majorAtt);
 
             XmlAttribute minorAtt = doc.CreateAttribute("Minor");
             minorAtt.InnerText = CURRENT_MINOR_XMLVERSION.ToString();
-            musRoot.Attributes.Append(minorAtt);
+            versionNode.Attributes.Append(minorAtt);
 
-            XmlNode sfxRoot = doc.CreateNode(XmlNodeType.Element, "Config", string.Empty);
+            XmlNode configNode = doc.CreateNode(XmlNodeType.Element, "Config", string.Empty);
 
             XmlAttribute maxSkillAtt = doc.CreateAttribute("MaxSkillLevel");
             maxSkillAtt.InnerText = maxSkillLevel.ToString();
-            sfxRoot.Attributes.Append(maxSkillAtt);
+            configNode.Attributes.Append(maxSkillAtt);
 
             XmlAttribute maxPowerAtt = doc.CreateAttribute("MaxPowerLevel");
             maxPowerAtt.InnerText = maxPowerLevel.ToString();
-            sfxRoot.Attributes.Append(maxPowerAtt);
+            configNode.Attributes.Append(maxPowerAtt);
 
             XmlAttribute qualityLevelAtt = doc.CreateAttribute("QualityLevel");
             qualityLevelAtt.InnerText = ((int)qualityLevel).ToString();
-            sfxRoot.Attributes.Append(qualityLevelAtt);
+            configNode.Attributes.Append(qualityLevelAtt);
 
             XmlElement root = doc.DocumentElement;
-            root.AppendChild(musRoot);
-            root.AppendChild(sfxRoot);
+            root.AppendChild(versionNode);
+            root.AppendChild(configNode);
 
             string filePath = Application.persistentDataPath + '/' + GAMECONFIGURATION_FILE;
             byte[] encoding = new System.Text.UTF8Encoding(true).GetBytes(doc.OuterXml);
