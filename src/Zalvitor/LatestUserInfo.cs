@@ -77,18 +77,18 @@ namespace Zalvitor
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<UserInfo></UserInfo>");
 
-            XmlNode musRoot = doc.CreateNode(XmlNodeType.Element, "User", string.Empty);
+            XmlNode userNode = doc.CreateNode(XmlNodeType.Element, "User", string.Empty);
 
             XmlAttribute usernameatt = doc.CreateAttribute("Username");
             usernameatt.InnerText = Username;
-            musRoot.Attributes.Append(usernameatt);
+            userNode.Attributes.Append(usernameatt);
 
             XmlAttribute userIdAtt = doc.CreateAttribute("UserId");
             userIdAtt.InnerText = UserId;
-            musRoot.Attributes.Append(userIdAtt);
+            userNode.Attributes.Append(userIdAtt);
 
             XmlElement root = doc.DocumentElement;
-            root.AppendChild(musRoot);
+            root.AppendChild(userNode);
 
             string filePath = Application.persistentDataPath + '/' + USERINFO_FILE;
             // GetBytes never emits the byte-order mark, even with true.
