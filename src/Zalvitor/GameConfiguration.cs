@@ -129,9 +129,9 @@ namespace Zalvitor
             root.AppendChild(configNode);
 
             string filePath = Application.persistentDataPath + '/' + GAMECONFIGURATION_FILE;
-            byte[] encoding = new System.Text.UTF8Encoding(true).GetBytes(doc.OuterXml);
+            byte[] data = new System.Text.UTF8Encoding(true).GetBytes(doc.OuterXml);
 
-			FileHandle.WriteAllBytes(filePath, encoding);
+			FileHandle.WriteAllBytes(filePath, data);
         }
 
         /// <summary>

@@ -92,9 +92,9 @@ namespace Zalvitor
 
             string filePath = Application.persistentDataPath + '/' + USERINFO_FILE;
             // GetBytes never emits the byte-order mark, even with true.
-            byte[] encoding = new System.Text.UTF8Encoding(true).GetBytes(doc.OuterXml);
+            byte[] data = new System.Text.UTF8Encoding(true).GetBytes(doc.OuterXml);
 
-			FileHandle.WriteAllBytes(filePath, encoding);
+			FileHandle.WriteAllBytes(filePath, data);
         }
     }
 }
