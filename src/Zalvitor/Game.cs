@@ -684,9 +684,9 @@ namespace Zalvitor
 				tutorialFirstTime = false;
 			} else {
 				tutorialFirstTime = true;
-				string bytes0 = "tutorial completed";
-				byte[] encoding = new System.Text.UTF8Encoding (true).GetBytes (bytes0);
-				Common.IO.FileHandle.WriteAllBytes (path, encoding);
+				string text = "tutorial completed";
+				byte[] data = new System.Text.UTF8Encoding (true).GetBytes (text);
+				Common.IO.FileHandle.WriteAllBytes (path, data);
 			}
 		}
 
