@@ -144,9 +144,8 @@ namespace Zalvitor
             if (File.Exists(filePath))
             {
 				byte[] tempData = FileHandle.ReadAllBytes(filePath);
-				string xmlResult = string.Empty;
 				UTF8Encoding utf8 = new UTF8Encoding(true);
-				xmlResult = utf8.GetString(tempData);
+				string xmlResult = utf8.GetString(tempData);
 
                 ParseData(xmlResult);
             }
