@@ -90,10 +90,9 @@ public class AchievementManager
         {
             byte[] buff = Common.IO.FileHandle.ReadAllBytes(anotherPath);
 
-			string strXml = string.Empty;
 			// Decodes as UTF-8 to match the encoding SaveLocalAchievements writes.
 			System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding(true);
-			strXml = encoding.GetString(buff);
+			string strXml = encoding.GetString(buff);
             MergeLocalAchievements(strXml); 
         }
         else
