@@ -107,9 +107,8 @@ public class LeaderboardManager
         if (File.Exists(file))
         {
             var data = FileHandle.ReadAllBytes(file);
-            string dataStr = string.Empty;
             UTF8Encoding encoding = new UTF8Encoding(true);
-            dataStr = encoding.GetString(data);
+            string dataStr = encoding.GetString(data);
 
             this.MergeLocalLeaderboards(dataStr);
         }
