@@ -167,13 +167,13 @@ public class LeaderboardManager
 
         XmlNodeList leaderboardsNodeList = doc.GetElementsByTagName("Leaderboards");
 
-        foreach (XmlNode childrenNode in leaderboardsNodeList)
+        foreach (XmlNode leaderboardsNode in leaderboardsNodeList)
         {
-            XmlNodeList levelsNode = childrenNode.ChildNodes;
-            foreach (XmlNode custLevelSettingNode in levelsNode)
+            XmlNodeList leaderboardNodes = leaderboardsNode.ChildNodes;
+            foreach (XmlNode leaderboardNode in leaderboardNodes)
             {
-                string id = Util.ReadAttribute(custLevelSettingNode, "Id", string.Empty);
-                long score = Util.ReadAttribute(custLevelSettingNode, "Score", 0);
+                string id = Util.ReadAttribute(leaderboardNode, "Id", string.Empty);
+                long score = Util.ReadAttribute(leaderboardNode, "Score", 0);
 
                 // Unknown or empty ids in the file are skipped, and Event is not read back.
                 if (!string.IsNullOrEmpty(id) && this.leaderboardDataList.ContainsKey(id))
