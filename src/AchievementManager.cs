@@ -85,10 +85,10 @@ public class AchievementManager
         }
 
         // One file per user id. Save builds the same path, so both must change together.
-        string anotherPath = Application.persistentDataPath + "/" + Game.Instance.LatestUserInfo.UserId + "_achs.dat";
-        if (System.IO.File.Exists(anotherPath))
+        string filePath = Application.persistentDataPath + "/" + Game.Instance.LatestUserInfo.UserId + "_achs.dat";
+        if (System.IO.File.Exists(filePath))
         {
-            byte[] buff = Common.IO.FileHandle.ReadAllBytes(anotherPath);
+            byte[] buff = Common.IO.FileHandle.ReadAllBytes(filePath);
 
 			// Decodes as UTF-8 to match the encoding SaveLocalAchievements writes.
 			System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding(true);
@@ -99,7 +99,7 @@ public class AchievementManager
         {
             // On first run the default, all-zero progress is written at once, so the file exists
             // on the next launch.
-            SaveLocalAchievements(anotherPath);
+            SaveLocalAchievements(filePath);
         }
     }
 
