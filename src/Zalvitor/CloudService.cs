@@ -154,20 +154,20 @@ namespace Zalvitor
         {
             string get_url = getGameDataURL + "id=" + Game.Instance.LatestUserInfo.UserId;
 
-            WWW hs_get = new WWW(get_url);
-            yield return hs_get;
+            WWW www = new WWW(get_url);
+            yield return www;
 
-            if (hs_get.error != null)
+            if (www.error != null)
             {
                 if (gameDataReceived != null)
                 {
-                    GameDataArgs gdas = new GameDataArgs(hs_get.error, false);
+                    GameDataArgs gdas = new GameDataArgs(www.error, false);
                     gameDataReceived(this, gdas);
                 }
             }
             else
             {
-                string data = hs_get.text.Trim();
+                string data = www.text.Trim();
 
                 if (gameDataReceived != null)
                 {
@@ -200,12 +200,12 @@ namespace Zalvitor
             postForm.AddBinaryData("data", dataInBytes);
 
             // Post the URL to the site and create a download object to get the result.
-            WWW hs_get = new WWW(postGameDataURL, postForm);
-            yield return hs_get; // Wait until the download is done
+            WWW www = new WWW(postGameDataURL, postForm);
+            yield return www; // Wait until the download is done
 
-            if (hs_get.error != null)
+            if (www.error != null)
             {
-                Debug.Log("There was an error posting game data: " + hs_get.error);
+                Debug.Log("There was an error posting game data: " + www.error);
 
                 if (restartAutoSaveTimer)
                 {
@@ -233,16 +233,16 @@ namespace Zalvitor
 
         public IEnumerator GetGameConfiguration()
         {
-            WWW hs_get = new WWW(getConfigURL);
-            yield return hs_get;
+            WWW www = new WWW(getConfigURL);
+            yield return www;
 
-            if (hs_get.error != null)
+            if (www.error != null)
             {
-                print("There was an error getting the game configuration: " + hs_get.error);
+                print("There was an error getting the game configuration: " + www.error);
             }
             else
             {
-                string msg = hs_get.text.Trim();
+                string msg = www.text.Trim();
 
                 bool gameConfigExist = msg != "NO_GAMECONFIGURATION_AVAILABLE";
 
