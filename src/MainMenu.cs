@@ -364,16 +364,16 @@ public class MainMenu : MonoBehaviour {
             {
                 // An empty cloud payload means nothing is stored remotely, so the local save is
                 // uploaded instead of being compared.
-                if (gdas.d != string.Empty)
+                if (gdas.data != string.Empty)
                 {
                     bool lsPaused = false;
-                    int cloudLevel = Game.Instance.Data.GetLevelFromData(gdas.d, ref lsPaused);
+                    int cloudLevel = Game.Instance.Data.GetLevelFromData(gdas.data, ref lsPaused);
                     // Local progress as a linear level number, with 30 days per scene. Example:
                     // Day 4 in scene 2 gives 4 + 1 + 60 = 65.
                     int localLevel = Game.Instance.Player.Day + 1 + (Game.Instance.Player.CurrentSceneIndex * 30);
-                    receivedPlayerData = gdas.d;
+                    receivedPlayerData = gdas.data;
 
-                    Game.Instance.ShowWelcomeBackDialog = Game.Instance.Data.GetWelcomeBackInfo(gdas.d);
+                    Game.Instance.ShowWelcomeBackDialog = Game.Instance.Data.GetWelcomeBackInfo(gdas.data);
 
                     // The choice dialog is offered only when the cloud copy is strictly ahead. On
                     // an equal or lower level the local data is kept without asking.

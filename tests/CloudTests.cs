@@ -121,12 +121,12 @@ public class CloudTests : GameTest
 		// Nothing kept for this id yet: MainMenu then posts the local save.
 		CloudService.GameDataArgs got = GetGameData();
 		Assert.True(got.success);
-		Assert.Equal("", got.d);
+		Assert.Equal("", got.data);
 		Assert.Same(cloud, PostGameData());
 
 		got = GetGameData();
 		Assert.True(got.success);
-		Player player = Parse(got.d);
+		Player player = Parse(got.data);
 		Assert.Equal(Game.Instance.Player.Coins, player.Coins);
 		Assert.Equal(1, player.Day);
 

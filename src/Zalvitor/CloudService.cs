@@ -15,11 +15,11 @@ namespace Zalvitor
 
         public class GameDataArgs : EventArgs
         {
-            public string d;
+            public string data;
             public bool success;
-            public GameDataArgs(string d, bool success)
+            public GameDataArgs(string data, bool success)
             {
-                this.d = d;
+                this.data = data;
                 this.success = success;
             }
         }
