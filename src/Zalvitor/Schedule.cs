@@ -49,13 +49,13 @@ namespace Zalvitor
 			Day day = this.CurrentDay(null);
 			if (day != null)
 			{
-				foreach (Day day2 in this.days)
+				foreach (Day otherDay in this.days)
 				{
 					// Strictly earlier days only. With current day 3, days 1 and 2 unlock but day
 					// 3 does not.
-					if (day2.day < day.day)
+					if (otherDay.day < day.day)
 					{
-						this.UnlockReward(day2.challenge.prefabCategory, day2.challenge.rewardName);
+						this.UnlockReward(otherDay.challenge.prefabCategory, otherDay.challenge.rewardName);
 					}
 				}
 			}
