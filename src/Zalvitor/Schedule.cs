@@ -74,8 +74,8 @@ namespace Zalvitor
 		public Day CurrentDay(Player player = null)
 		{
 			// The player's Day is used directly as a list index.
-			Player player2 = (!(player != null)) ? Game.Instance.Player : player;
-			int day = player2.Day;
+			Player effectivePlayer = (!(player != null)) ? Game.Instance.Player : player;
+			int day = effectivePlayer.Day;
 			return this.days[day];
 		}
 	}
