@@ -24,7 +24,6 @@ namespace Zalvitor
 		public Mark(GameObject dayGameObject)
 		{
 			this.root = dayGameObject;
-			this.root = dayGameObject;
 			this.image = dayGameObject.transform.FindChild("Icon").gameObject;
 			this.completed = dayGameObject.transform.FindChild("Completed").gameObject;
 
