@@ -46,22 +46,22 @@ namespace Zalvitor
 	
 		public void SetState(State state)
 		{
-			StatePreserver mark = root.GetComponent<StatePreserver>();
+			StatePreserver statePreserver = root.GetComponent<StatePreserver>();
 			switch(state) {
 				case State.Current:
-					mark.SetState("IsCurrent");
+					statePreserver.SetState("IsCurrent");
 					break;
 			
 				case State.CurrentInactive:
-					mark.SetState("IsCurrentInactive");
+					statePreserver.SetState("IsCurrentInactive");
 					break;
 			
 				case State.Locked:
-					mark.SetState("IsLocked");
+					statePreserver.SetState("IsLocked");
 					break;
 			
 				case State.Passed:
-					mark.SetState("IsCompleted");
+					statePreserver.SetState("IsCompleted");
 					break;
 			}
 
