@@ -259,7 +259,7 @@ namespace Zalvitor
             Mark.State dayState = GameData.GetDayState(this, sceneIndex, dayIndex);
             // Fraction of stars earned on the day's challenge, e.g. 2 of MAX_NUMBER_OF_STARS 3
             // gives about 0.67 of each task's gain.
-            float ratio = (float)(day.challenge.NumberOfStars / (float)Challenge.MAX_NUMBER_OF_STARS);
+            float ratio = day.challenge.NumberOfStars / (float)Challenge.MAX_NUMBER_OF_STARS;
 
             foreach (Task task in day.dailyTasks.Values)
             {
@@ -775,7 +775,7 @@ namespace Zalvitor
                 // removing a hideHair hat brings hair back.
                 character.GetComponent<Character>().ShowHair();
 
-                HatProperties hatProperties = item.GetComponent<HatProperties>() as HatProperties;
+                HatProperties hatProperties = item.GetComponent<HatProperties>();
                 if(hatProperties != null)
                 {
                     if (hatProperties.hideHair)
