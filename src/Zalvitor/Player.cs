@@ -316,8 +316,8 @@ namespace Zalvitor
 
                     // Energy is stored fractionally, but listeners are told only when the rounded
                     // whole value changes, e.g. 50.3 to 50.1 raises nothing; 50.6 to 50.4 does.
-                    int currentInt = Convert.ToInt32(nrg);
-                    int nrgInt = Convert.ToInt32(current);
+                    int nrgInt = Convert.ToInt32(nrg);
+                    int currentInt = Convert.ToInt32(current);
 
                     if (currentInt != nrgInt)
                     {
