@@ -438,7 +438,7 @@ namespace Zalvitor
                         if (def != null)
                         {
                             // A missing Condition defaults to 100 and a missing State to available.
-                            def.Condition = Util.ReadAttribute<float>(item, "Condition", 100);
+                            def.Condition = Util.ReadAttribute<float>(item, "Condition", ItemListDefinition.MAX_CONDITION);
                             def.Units = Util.ReadAttribute<int>(item, "Units", 0);
                             def.state = (ItemListDefinition.ItemState)Util.ReadAttribute<int>(item, "State", (int)ItemListDefinition.ItemState.EAvailable);
                             //ffffffffffff well this is stupid but gotta deal with it, forcing energy category to remain locked is stupid
