@@ -396,9 +396,9 @@ public class SoundHandler : MonoBehaviour {
 	
 	public void bindButtonClicksToUI()
 	{
-		Button[] obj = FindObjectsOfType<Button>();
+		Button[] buttons = FindObjectsOfType<Button>();
 		
-		foreach (var button in obj)
+		foreach (var button in buttons)
 		{
 			// Removing first keeps repeated binding from attaching the click sound twice.
 			button.onClick.RemoveListener(OnButtonClick);
