@@ -643,9 +643,9 @@ namespace Zalvitor
 			XmlNodeList listOfScenes = doc.GetElementsByTagName ("Scene");
 			
 			foreach (XmlNode scene in listOfScenes) {
-				XmlNodeList allScenes = scene.ChildNodes;
+				XmlNodeList childNodes = scene.ChildNodes;
 				Scene tempScene = new Scene ();
-				tempScene.ReadFromXml (allScenes);
+				tempScene.ReadFromXml (childNodes);
 				scenes.Add (tempScene);
 				SceneMap.Add (tempScene.Name, tempScene);
 			}
