@@ -361,7 +361,7 @@ namespace Zalvitor
                             int index = 0;
                             // Days are matched by position, not by key, so the saved Day order
                             // must match the order of CalendarSchedule.days.
-                            foreach (var obj in scheduleNode.OfType<XmlNode>().Where(x => x.Name == "Day"))
+                            foreach (var dayNode in scheduleNode.OfType<XmlNode>().Where(x => x.Name == "Day"))
                             {
 
                                 Mark.State dayState = GetDayState(playerInstance, scheduleIndex, index);
@@ -369,13 +369,13 @@ namespace Zalvitor
                                 Day day = scene.CalendarSchedule.days.ElementAt(index);
                                 if (day.challenge != null)
                                 {
-                                    day.challenge.NumberOfStars = Util.ReadAttribute<int>(obj, "Rating", 0);
+                                    day.challenge.NumberOfStars = Util.ReadAttribute<int>(dayNode, "Rating", 0);
                                 }
 
                                 //update current daily tasks
                                 if (dayState == Mark.State.Current)
                                 {
-                                    foreach (var taskNodeRaw in obj.OfType<XmlNode>().Where(x => x.Name == "DailyTask"))
+                                    foreach (var taskNodeRaw in dayNode.OfType<XmlNode>().Where(x => x.Name == "DailyTask"))
                                     {
                                         string taskName = Util.ReadAttribute(taskNodeRaw, "Key", string.Empty);
                                         if (day.dailyTasks.ContainsKey(taskName))
