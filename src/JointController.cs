@@ -21,7 +21,7 @@ public partial class JointController<T> : MonoBehaviour where T : Joint {
 	// Use this for initialization
 	void Start () {
 		joint = GetComponent<T>();
-		CacheJoint(joint as T);
+		CacheJoint(joint);
 	}
 	
 	// Update is called once per frame
@@ -33,7 +33,7 @@ public partial class JointController<T> : MonoBehaviour where T : Joint {
 		// Adds a joint only when none exists, so repeated calls do not stack components.
 		if (joint == null) {
 			joint = gameObject.AddComponent<T>();
-			EnableJoint(joint as T);
+			EnableJoint(joint);
 		}
 	}
 	
