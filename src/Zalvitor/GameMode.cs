@@ -883,10 +883,10 @@ namespace Zalvitor
             GameObject sProgress = trainingUI.transform.Find("Icons/ShoesIcon/ProgressUI/Progress").gameObject;
             ((sProgress.transform.FindChild("Text")).GetComponent<Text>()).text = Game.Instance.Player.SelectedShoes.Condition.ToString("F0") + " %";   
 
-            GameObject sShoesIcon = (GameObject)trainingUI.transform.Find("Icons/ShoesIcon").gameObject;
+            GameObject sShoesIcon = trainingUI.transform.Find("Icons/ShoesIcon").gameObject;
             sShoesIcon.GetComponent<Image>().sprite = Resources.Load<Sprite>("icons/" + Game.Instance.Player.SelectedShoes.Image);
 
-            GameObject sTrajectileIcon = (GameObject)trainingUI.transform.Find("Icons/TrajectileIcon").gameObject;
+            GameObject sTrajectileIcon = trainingUI.transform.Find("Icons/TrajectileIcon").gameObject;
             sTrajectileIcon.GetComponent<Image>().sprite = Resources.Load<Sprite>("icons/" + Game.Instance.Player.SelectedTrajectile.Image);
         }
 
@@ -1339,7 +1339,7 @@ namespace Zalvitor
             GameObject go = UnityEngine.Object.Instantiate(Resources.Load(data.Prefab)) as GameObject;
             ObjectData od = go.GetComponentInChildren<ObjectData>();
             go.name = "Trajectile";
-            ((SpinHandler)go.GetComponent<SpinHandler>()).enabled = false;
+            go.GetComponent<SpinHandler>().enabled = false;
 
             ShootingSpotProperty shootingProp = currentShootingSpot.GetComponent<ShootingSpotProperty>();
             shootingProp.numberOfShotsLeft = od.objectCount;
