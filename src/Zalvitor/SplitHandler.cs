@@ -63,7 +63,7 @@ namespace Zalvitor
 			// Set first so further hits and triggers cannot spawn a second broken copy before the
 			// delayed destroy.
 			informed = true;
-			GameObject trainingGadget = Instantiate(prefab) as GameObject;
+			GameObject trainingGadget = Instantiate(prefab);
 			trainingGadget.name = gameObject.name;
 			trainingGadget.transform.position = gameObject.transform.position;
 			trainingGadget.transform.rotation = gameObject.transform.rotation;
