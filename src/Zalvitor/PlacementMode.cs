@@ -433,7 +433,7 @@ namespace Zalvitor
 
 					clone = shootingSpot;
 
-					SetLayer(clone, 9);
+					SetLayer(clone, TRAJECTILES_LAYER);
 				}
 
 				clone.transform.position = FindFreePositionForObject(clone, mainCamera, objectSpotList, IgnoreGroundLayerForRaycast());
@@ -474,7 +474,7 @@ namespace Zalvitor
 			// Layer 9 objects (shooting spots) take spots in scene order. Everything else takes
 			// them closest to the goal first, and falls back to scene order when there is no goal
 			// in the scene.
-			if (obj.layer == 9)
+			if (obj.layer == TRAJECTILES_LAYER)
 			{
 				foreach (GameObject spotGameObject in shootingSpots)
 				{
@@ -979,13 +979,13 @@ namespace Zalvitor
 						// The mask leaves out layers 2, 8, 9, 11, 18, 19 and 21. The sphere cast
 						// runs upward with the spot's larger horizontal extent plus 1 as its
 						// radius.
-						var layerMask = 1 << 2;
-						layerMask |= 1 << 8;
-						layerMask |= 1 << 9;
-						layerMask |= 1 << 11;
-						layerMask |= 1 << 18;
-						layerMask |= 1 << 19;
-						layerMask |= 1 << 21;
+						var layerMask = 1 << IGNORE_RAYCAST_LAYER;
+						layerMask |= 1 << CHARACTER_LAYER;
+						layerMask |= 1 << TRAJECTILES_LAYER;
+						layerMask |= 1 << GROUND_LAYER;
+						layerMask |= 1 << KICKBUTTONS_LAYER;
+						layerMask |= 1 << PLACEMENT_COLLIDER_LAYER;
+						layerMask |= 1 << WALKTARGET_LAYER;
 						layerMask = ~layerMask;
 						var overlaps = Physics.SphereCastAll(gameObject.transform.position, Mathf.Max(bounds.extents.x, bounds.extents.z) + 1, Vector3.up, Mathf.Infinity, layerMask);
 
@@ -1127,7 +1127,7 @@ namespace Zalvitor
 					currentHelperLayer = placementHelper.gameObject.layer;
 				}
 
-				SetLayer (placementObject, 10);
+				SetLayer (placementObject, PLACEMENT_OBJECT_LAYER);
 
 				// Ground-only objects test just the Ground target and stop at the first one found,
 				// whether it was hit or not. Other objects take the first target in list order
