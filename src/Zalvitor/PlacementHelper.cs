@@ -81,7 +81,7 @@ namespace Zalvitor {
                 RaycastHit hit = r.FirstOrDefault();
 
                 // A hit on layer 18 refuses stacking and the caller falls back to the ground.
-                if (hit.collider.gameObject.layer == 18) {
+                if (hit.collider.gameObject.layer == GameMode.KICKBUTTONS_LAYER) {
                     return false;
                 }
 
