@@ -1288,7 +1288,7 @@ namespace Zalvitor
             EnergyObjectData energyObj = collectable.GetComponent<EnergyObjectData>();
             if (energyObj)
             {
-                if (Game.Instance.Player.Nrg != 100f)
+                if (Game.Instance.Player.Nrg != Player.MAX_ENERGY_LEVEL)
                 {
                     Game.Instance.Player.AddEnergy(energyObj.energy);
                 }
