@@ -447,9 +447,9 @@ namespace Zalvitor
             // Below 25 energy the chance of the low-energy branch rises as energy falls. Example:
             // Nrg 10 gives ack 0.4, so about 60% of kicks take it, and at 0 energy every kick
             // does.
-            if (Game.Instance.Player.Nrg < 25f)
+            if (Game.Instance.Player.Nrg < Character.ENERGY_LOW_THRESHOLD)
             {
-                float ack = Game.Instance.Player.Nrg / 25f;
+                float ack = Game.Instance.Player.Nrg / Character.ENERGY_LOW_THRESHOLD;
                 float ba = UnityEngine.Random.Range(0.0f, 1.0f);
                 if(ba >=ack)
                 {
