@@ -1035,8 +1035,7 @@ namespace Zalvitor
             // NOTE!  If extended; base needs to be called first!
             if (Game.Instance.Calendar.IsVisible())
             {
-                var layerMask = (1 << CALENDAR_LAYER);
-                return layerMask;
+                return (1 << CALENDAR_LAYER);
             }
 
             return IgnoreCharacterLayer();
@@ -1143,7 +1142,7 @@ namespace Zalvitor
         /// </summary>
         private string GetGoalName()
         {
-            string goalName = string.Empty;
+            string goalName;
             if (mainLogic.immediateChallengeMode)
             {
                 goalName = GameObject.Find("ChallengeRunner").GetComponent<RunChallenge>().Goalname;
