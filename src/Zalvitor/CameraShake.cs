@@ -35,8 +35,7 @@ namespace Zalvitor
 			// Perlin noise sampled along time gives a smooth value in 0..1, mapped to -1..1; with
 			// scale 0.5 the offset along local z stays within ±0.5.
 			float z = Mathf.Clamp(Mathf.PerlinNoise(Time.time * speed, 0), 0.0f, 1.0f) * 2.0f - 1.0f;
-			Vector3 point = new Vector3(0.0f, 0.0f, z) * scale;
-			return point; 
+			return new Vector3(0.0f, 0.0f, z) * scale;
 		}
 		
 		/// <summary>
