@@ -52,9 +52,8 @@ public class ArrowRenderer : MonoBehaviour {
     public Vector3 GetWorldPoint(float offset)
     {
         var pointInLocalSpace = GetPoint(offset);
-        var pointInWorldSpace = transform.TransformPoint(pointInLocalSpace);
 
-        return pointInWorldSpace;
+        return transform.TransformPoint(pointInLocalSpace);
     }
 
     /// <summary>
