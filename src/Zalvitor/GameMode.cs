@@ -813,8 +813,8 @@ namespace Zalvitor
                 if (totalSwipeDistance == 0)
                 {
                     Vector3 tmpDist = swipeStartPosition - position;
-                    float tmpTime = (new Vector2(tmpDist.x / Screen.width, tmpDist.y / Screen.height)).magnitude;
-                    if(tmpTime >= MIN_SWIPE_BOOST_DISTANCE)
+                    float swipeDistance = (new Vector2(tmpDist.x / Screen.width, tmpDist.y / Screen.height)).magnitude;
+                    if(swipeDistance >= MIN_SWIPE_BOOST_DISTANCE)
                     {
                         swipeStartTime = Time.time;   // Force the speed to be counted from this point onwards
                         totalSwipeDistance += (new Vector2(tmpDist.x / Screen.width, tmpDist.y / Screen.height)).magnitude;
