@@ -954,7 +954,7 @@ namespace Zalvitor
                 if (y < 0.001f)
                     y = 0.001f;
 
-                bool tmpBoolean = true;
+                bool realSolution = true;
                 float firstMiddle = Mathf.Pow(x, 4) - g * (g * (y * y) + 2f * d * (x * x));
 
                 // With a negative discriminant the root is clamped to a tiny positive value, so an
@@ -963,7 +963,7 @@ namespace Zalvitor
                 {
                     // Failed; θ cannot be calculated, θ would not be a real number
                     firstMiddle = 0.0000001f;
-                    tmpBoolean = false;
+                    realSolution = false;
                 }
 
                 float secondMiddle = g * y;
@@ -982,8 +982,8 @@ namespace Zalvitor
                 // discriminant are never taken. While none has been kept, the first real one wins
                 // whatever its height difference. The starting best difference of 100 means a
                 // difference of 100 or more is only taken that way.
-                bool firstFailed = firstSuccessfulFound && tmpBoolean == false;
-                bool secondFailed = !firstSuccessfulFound && tmpBoolean == true;
+                bool firstFailed = firstSuccessfulFound && realSolution == false;
+                bool secondFailed = !firstSuccessfulFound && realSolution == true;
 
                 float firstSuggestionDifference = Math.Abs(referenceTargetY - targetYSuggestionMinus);
 
@@ -992,7 +992,7 @@ namespace Zalvitor
                     float thetaMin = (velocity * velocity * Mathf.Sin(firstAngleMinus)) / g;
                     // A candidate is kept only when v²·sin(θ)/g stays below twice the range.
                     if (thetaMin < 2.0f * range ) {
-                        firstSuccessfulFound = tmpBoolean;
+                        firstSuccessfulFound = realSolution;
                         bestShotCalculatedTargetY = firstSuggestionDifference;
                         angleToUse = firstAngleMinus;
                         velocityToUse = velocity;
@@ -1007,8 +1007,8 @@ namespace Zalvitor
                 float vYSuggestionPlus = velocity * Mathf.Sin(firstAnglePlus);
                 float targetYSuggestionPlus = ( vYSuggestionPlus * vYSuggestionPlus ) / thirdMiddle;
 
-                firstFailed = firstSuccessfulFound && tmpBoolean == false;
-                secondFailed = !firstSuccessfulFound && tmpBoolean == true;
+                firstFailed = firstSuccessfulFound && realSolution == false;
+                secondFailed = !firstSuccessfulFound && realSolution == true;
 
                 float secondSuggestionDifference = Math.Abs(referenceTargetY - targetYSuggestionPlus);
 
@@ -1016,7 +1016,7 @@ namespace Zalvitor
                     // Check that range after this would be acceptable
                     float thetaMin = (velocity * velocity * Mathf.Sin(firstAnglePlus)) / g;
                     if (thetaMin < 2.0f * range ) {
-                        firstSuccessfulFound = tmpBoolean;
+                        firstSuccessfulFound = realSolution;
                         bestShotCalculatedTargetY = secondSuggestionDifference;
                         angleToUse = firstAnglePlus;
                         velocityToUse = velocity;
