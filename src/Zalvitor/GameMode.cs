@@ -442,22 +442,22 @@ namespace Zalvitor
 
             character.OnKickBallEvent();
 
-            bool shootack = false;
+            bool energyOut = false;
 
             // Below 25 energy the chance of the low-energy branch rises as energy falls. Example:
-            // Nrg 10 gives ack 0.4, so about 60% of kicks take it, and at 0 energy every kick
+            // Nrg 10 gives energyShare 0.4, so about 60% of kicks take it, and at 0 energy every kick
             // does.
             if (Game.Instance.Player.Nrg < Character.ENERGY_LOW_THRESHOLD)
             {
-                float ack = Game.Instance.Player.Nrg / Character.ENERGY_LOW_THRESHOLD;
-                float ba = UnityEngine.Random.Range(0.0f, 1.0f);
-                if(ba >=ack)
+                float energyShare = Game.Instance.Player.Nrg / Character.ENERGY_LOW_THRESHOLD;
+                float roll = UnityEngine.Random.Range(0.0f, 1.0f);
+                if(roll >=energyShare)
                 {
-                    shootack = true;
+                    energyOut = true;
                 }
             }
 
-            if (shootack)
+            if (energyOut)
             {
                 // These buttons stay disabled until OnGetUp re-enables them.
                 DisableCancelButton();
