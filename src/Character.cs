@@ -1321,11 +1321,11 @@ public class Character : MonoBehaviour {
 
             if (spinForce > 0)
             {
-                    // predecessor is the horizontal sideways axis of the kick. factor is the
+                    // sideAxis is the horizontal sideways axis of the kick. factor is the
                     // signed share of spinVelocity along it, divided by spinForce, which gives the
                     // sign and size of the curl.
-                    Vector3 predecessor = Vector3.Cross( kickVelocity, Vector3.up).normalized;
-                    float factor = Vector3.Dot(predecessor, spinVelocity) / spinForce;
+                    Vector3 sideAxis = Vector3.Cross( kickVelocity, Vector3.up).normalized;
+                    float factor = Vector3.Dot(sideAxis, spinVelocity) / spinForce;
 
                     // maxAngularVelocity is raised to 70 before the torque, because the default
                     // cap would clip the spin. The same value then sets the torque size on the y
