@@ -442,22 +442,22 @@ namespace Zalvitor
 
             character.OnKickBallEvent();
 
-            bool shootack = false;
+            bool energyOut = false;
 
             // Below 25 energy the chance of the low-energy branch rises as energy falls. Example:
-            // Nrg 10 gives ack 0.4, so about 60% of kicks take it, and at 0 energy every kick
+            // Nrg 10 gives energyShare 0.4, so about 60% of kicks take it, and at 0 energy every kick
             // does.
-            if (Game.Instance.Player.Nrg < 25f)
+            if (Game.Instance.Player.Nrg < Character.ENERGY_LOW_THRESHOLD)
             {
-                float ack = Game.Instance.Player.Nrg / 25f;
-                float ba = UnityEngine.Random.Range(0.0f, 1.0f);
-                if(ba >=ack)
+                float energyShare = Game.Instance.Player.Nrg / Character.ENERGY_LOW_THRESHOLD;
+                float roll = UnityEngine.Random.Range(0.0f, 1.0f);
+                if(roll >=energyShare)
                 {
-                    shootack = true;
+                    energyOut = true;
                 }
             }
 
-            if (shootack)
+            if (energyOut)
             {
                 // These buttons stay disabled until OnGetUp re-enables them.
                 DisableCancelButton();
@@ -813,8 +813,8 @@ namespace Zalvitor
                 if (totalSwipeDistance == 0)
                 {
                     Vector3 tmpDist = swipeStartPosition - position;
-                    float tmpTime = (new Vector2(tmpDist.x / Screen.width, tmpDist.y / Screen.height)).magnitude;
-                    if(tmpTime >= MIN_SWIPE_BOOST_DISTANCE)
+                    float swipeDistance = (new Vector2(tmpDist.x / Screen.width, tmpDist.y / Screen.height)).magnitude;
+                    if(swipeDistance >= MIN_SWIPE_BOOST_DISTANCE)
                     {
                         swipeStartTime = Time.time;   // Force the speed to be counted from this point onwards
                         totalSwipeDistance += (new Vector2(tmpDist.x / Screen.width, tmpDist.y / Screen.height)).magnitude;
@@ -883,10 +883,10 @@ namespace Zalvitor
             GameObject sProgress = trainingUI.transform.Find("Icons/ShoesIcon/ProgressUI/Progress").gameObject;
             ((sProgress.transform.FindChild("Text")).GetComponent<Text>()).text = Game.Instance.Player.SelectedShoes.Condition.ToString("F0") + " %";   
 
-            GameObject sShoesIcon = (GameObject)trainingUI.transform.Find("Icons/ShoesIcon").gameObject;
+            GameObject sShoesIcon = trainingUI.transform.Find("Icons/ShoesIcon").gameObject;
             sShoesIcon.GetComponent<Image>().sprite = Resources.Load<Sprite>("icons/" + Game.Instance.Player.SelectedShoes.Image);
 
-            GameObject sTrajectileIcon = (GameObject)trainingUI.transform.Find("Icons/TrajectileIcon").gameObject;
+            GameObject sTrajectileIcon = trainingUI.transform.Find("Icons/TrajectileIcon").gameObject;
             sTrajectileIcon.GetComponent<Image>().sprite = Resources.Load<Sprite>("icons/" + Game.Instance.Player.SelectedTrajectile.Image);
         }
 
@@ -954,7 +954,7 @@ namespace Zalvitor
                 if (y < 0.001f)
                     y = 0.001f;
 
-                bool tmpBoolean = true;
+                bool realSolution = true;
                 float firstMiddle = Mathf.Pow(x, 4) - g * (g * (y * y) + 2f * d * (x * x));
 
                 // With a negative discriminant the root is clamped to a tiny positive value, so an
@@ -963,7 +963,7 @@ namespace Zalvitor
                 {
                     // Failed; θ cannot be calculated, θ would not be a real number
                     firstMiddle = 0.0000001f;
-                    tmpBoolean = false;
+                    realSolution = false;
                 }
 
                 float secondMiddle = g * y;
@@ -982,8 +982,8 @@ namespace Zalvitor
                 // discriminant are never taken. While none has been kept, the first real one wins
                 // whatever its height difference. The starting best difference of 100 means a
                 // difference of 100 or more is only taken that way.
-                bool firstFailed = firstSuccessfulFound && tmpBoolean == false;
-                bool secondFailed = !firstSuccessfulFound && tmpBoolean == true;
+                bool firstFailed = firstSuccessfulFound && realSolution == false;
+                bool secondFailed = !firstSuccessfulFound && realSolution == true;
 
                 float firstSuggestionDifference = Math.Abs(referenceTargetY - targetYSuggestionMinus);
 
@@ -992,7 +992,7 @@ namespace Zalvitor
                     float thetaMin = (velocity * velocity * Mathf.Sin(firstAngleMinus)) / g;
                     // A candidate is kept only when v²·sin(θ)/g stays below twice the range.
                     if (thetaMin < 2.0f * range ) {
-                        firstSuccessfulFound = tmpBoolean;
+                        firstSuccessfulFound = realSolution;
                         bestShotCalculatedTargetY = firstSuggestionDifference;
                         angleToUse = firstAngleMinus;
                         velocityToUse = velocity;
@@ -1007,8 +1007,8 @@ namespace Zalvitor
                 float vYSuggestionPlus = velocity * Mathf.Sin(firstAnglePlus);
                 float targetYSuggestionPlus = ( vYSuggestionPlus * vYSuggestionPlus ) / thirdMiddle;
 
-                firstFailed = firstSuccessfulFound && tmpBoolean == false;
-                secondFailed = !firstSuccessfulFound && tmpBoolean == true;
+                firstFailed = firstSuccessfulFound && realSolution == false;
+                secondFailed = !firstSuccessfulFound && realSolution == true;
 
                 float secondSuggestionDifference = Math.Abs(referenceTargetY - targetYSuggestionPlus);
 
@@ -1016,7 +1016,7 @@ namespace Zalvitor
                     // Check that range after this would be acceptable
                     float thetaMin = (velocity * velocity * Mathf.Sin(firstAnglePlus)) / g;
                     if (thetaMin < 2.0f * range ) {
-                        firstSuccessfulFound = tmpBoolean;
+                        firstSuccessfulFound = realSolution;
                         bestShotCalculatedTargetY = secondSuggestionDifference;
                         angleToUse = firstAnglePlus;
                         velocityToUse = velocity;
@@ -1035,8 +1035,7 @@ namespace Zalvitor
             // NOTE!  If extended; base needs to be called first!
             if (Game.Instance.Calendar.IsVisible())
             {
-                var layerMask = (1 << CALENDAR_LAYER);
-                return layerMask;
+                return (1 << CALENDAR_LAYER);
             }
 
             return IgnoreCharacterLayer();
@@ -1143,7 +1142,7 @@ namespace Zalvitor
         /// </summary>
         private string GetGoalName()
         {
-            string goalName = string.Empty;
+            string goalName;
             if (mainLogic.immediateChallengeMode)
             {
                 goalName = GameObject.Find("ChallengeRunner").GetComponent<RunChallenge>().Goalname;
@@ -1288,7 +1287,7 @@ namespace Zalvitor
             EnergyObjectData energyObj = collectable.GetComponent<EnergyObjectData>();
             if (energyObj)
             {
-                if (Game.Instance.Player.Nrg != 100f)
+                if (Game.Instance.Player.Nrg != Player.MAX_ENERGY_LEVEL)
                 {
                     Game.Instance.Player.AddEnergy(energyObj.energy);
                 }
@@ -1339,7 +1338,7 @@ namespace Zalvitor
             GameObject go = UnityEngine.Object.Instantiate(Resources.Load(data.Prefab)) as GameObject;
             ObjectData od = go.GetComponentInChildren<ObjectData>();
             go.name = "Trajectile";
-            ((SpinHandler)go.GetComponent<SpinHandler>()).enabled = false;
+            go.GetComponent<SpinHandler>().enabled = false;
 
             ShootingSpotProperty shootingProp = currentShootingSpot.GetComponent<ShootingSpotProperty>();
             shootingProp.numberOfShotsLeft = od.objectCount;
