@@ -23,7 +23,7 @@ public class RunTargetLogic : MonoBehaviour
         Debug.Log("RunTargetLogic.OnTriggerEnter: " + enabled + " : " + name);
 
         // Only colliders on layer 8 count, and a disabled component ignores hits.
-        if(enabled == false || other.gameObject.layer != 8)
+        if(enabled == false || other.gameObject.layer != GameMode.CHARACTER_LAYER)
         {
             return;
         }
