@@ -79,7 +79,7 @@ namespace Zalvitor {
 			var ray = new Ray(this.ball.transform.position, -Vector3.up);
 			// Only hits on layer 11 count as ground; a miss returns 0, which reads as on the
 			// ground.
-			int mask = 1 << 11;
+			int mask = 1 << GameMode.GROUND_LAYER;
 			RaycastHit hit;
 			if (Physics.Raycast(ray, out hit, Mathf.Infinity, mask)) {
 				float distance = (hit.point - ray.origin).magnitude;
