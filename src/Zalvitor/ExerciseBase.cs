@@ -82,7 +82,7 @@ namespace Zalvitor
 			// Every repetition adds one to achievements and leaderboards under the exercise name,
 			// even when no listener is subscribed.
 			Game.Instance.AchievementManager.TriggerEvent(AchievementManager.AchievementEvent.EExerciseRep, exerciseName);
-			Game.Instance.LeaderboardManager.TriggerEvent(LeaderboardManager.LeaderboardEvent.EExerciseRep, (long)1, exerciseName);
+			Game.Instance.LeaderboardManager.TriggerEvent(LeaderboardManager.LeaderboardEvent.EExerciseRep, 1, exerciseName);
 
 			Debug.Log("ExerciseBase.NotifyRepExecuted");
 			if (RepExecuted != null)
