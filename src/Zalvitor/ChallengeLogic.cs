@@ -68,8 +68,8 @@ namespace Zalvitor
                 // every count up to optimal, so the division is only reached with a positive count
                 // over optimal.
                 var shotsRange = TotalNumberOfShots - optimalNumberOfShots;
-                var offset = 1 - ((float)shotsOffset / (float)shotsRange);
-                var offsetStars = Mathf.RoundToInt(offset * (float)Challenge.MAX_NUMBER_OF_STARS);
+                var offset = 1 - ((float)shotsOffset / shotsRange);
+                var offsetStars = Mathf.RoundToInt(offset * Challenge.MAX_NUMBER_OF_STARS);
                 Debug.Log("GetNumberofStars offset: " + offset);
                 // clamp result to 1-max.
                 return Mathf.Clamp(offsetStars, 1, Challenge.MAX_NUMBER_OF_STARS);
