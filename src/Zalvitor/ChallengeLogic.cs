@@ -110,8 +110,7 @@ namespace Zalvitor
         {
             // The optimal count is three fewer than the budget, floored at zero, so 5 kicks give 2
             // and 3 or fewer kicks give 0.
-            var so = Math.Max(TotalNumberOfShots - 3, 0);
-            optimalNumberOfShots = so;
+            optimalNumberOfShots = Math.Max(TotalNumberOfShots - 3, 0);
 
             // Clearing first keeps a retried challenge from piling up tasks from the previous run.
             tasks.Clear();
