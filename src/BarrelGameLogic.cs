@@ -25,7 +25,7 @@ public class BarrelGameLogic : MonoBehaviour {
 
 
 		headingBarrelTargets = GameObject.FindGameObjectsWithTag ("BarrelSpot");
-		int ccc = 0;
+		int barrelIndex = 0;
 		foreach (GameObject ht in headingBarrelTargets) {
 			// One barrel is created per BarrelSpot, and barrels keeps the same index order as
 			// headingBarrelTargets.
@@ -35,10 +35,10 @@ public class BarrelGameLogic : MonoBehaviour {
 			barrel.transform.position = ht.transform.position;
 			barrel.transform.rotation = ht.transform.rotation;
 			barrel.GetComponent<HoleTargetLogic>().bgl = this;
-			barrel.name += " " + ccc;
+			barrel.name += " " + barrelIndex;
 			Zalvitor.Game.Instance.AddObjectToBeDestroyed(barrel);
 			barrels.Add (barrel);
-			ccc++;
+			barrelIndex++;
 		}
 		
 		RandomTarget ();
