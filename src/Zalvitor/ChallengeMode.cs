@@ -160,22 +160,22 @@ namespace Zalvitor
             if (!mainLogic.immediateChallengeMode)
             {
                 var challenge = Game.Instance.Calendar.SelectedDay.challenge;
-                int optRews = 0;
+                int stars = 0;
                 if (passed)
                 {
-                    optRews = challengeLogic.GetNumberOfStars();
+                    stars = challengeLogic.GetNumberOfStars();
 
-                    Debug.Log("ChallengeLogic NumberOfStars: " + optRews);
+                    Debug.Log("ChallengeLogic NumberOfStars: " + stars);
                     Debug.Log("Challenge NumberOfStars: " + challenge.NumberOfStars);
 
                     // Check if the given no of stars is more than prev.
-                    challenge.NumberOfStars = Math.Max(challenge.NumberOfStars, optRews);
+                    challenge.NumberOfStars = Math.Max(challenge.NumberOfStars, stars);
 
                     // May be redundant, but state needs to be set to change star status from default image to won.
                     Game.Instance.Calendar.SelectedDay.SetState(Mark.State.Current);
                     Game.Instance.Player.RecalculateSkillData();
                 }
-                Game.Instance.PopupManager.ChallengeEndFrame.SetNumberOfStars(optRews);
+                Game.Instance.PopupManager.ChallengeEndFrame.SetNumberOfStars(stars);
             }
 
             challengeLogic.Uninitialize();
