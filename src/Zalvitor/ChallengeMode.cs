@@ -213,9 +213,9 @@ namespace Zalvitor
         {
             var selectedDay = Game.Instance.Calendar.SelectedDay;
 
-            // The name says the opposite of the value: this is true while the challenge has not
-            // yet been completed, and that is when the reward popup is shown.
-            var challengeIsAlreadyCompleted = !selectedDay.challenge.IsCompleted;
+            // True while the challenge has not yet been completed, which is when the reward popup
+            // is shown.
+            var challengeNotYetCompleted = !selectedDay.challenge.IsCompleted;
 
             Game.Instance.PopupManager.ChallengeEndFrame.Completed();
 
@@ -225,7 +225,7 @@ namespace Zalvitor
 
             if (!mainLogic.immediateChallengeMode)
             {
-                if (challengeIsAlreadyCompleted)
+                if (challengeNotYetCompleted)
                 {
                     Game.Instance.PopupManager.SetVisible(PopupManager.PopupType.EReward, true);
                 }
