@@ -203,9 +203,9 @@ namespace Zalvitor
 			}
 			trajectiles.Clear();
 			//destroy old groundTargets
-			foreach(GameObject trajectile in oldGroundTargets)
+			foreach(GameObject groundTarget in oldGroundTargets)
 			{
-				GameObject.Destroy(trajectile);
+				GameObject.Destroy(groundTarget);
 			}
 			oldGroundTargets.Clear();
 
