@@ -230,19 +230,19 @@ namespace Zalvitor {
 		Ray ray = GameMode.mainCamera.ScreenPointToRay(position);
 		// Stays at the origin when the tap ray misses the ground plane, for example when it points
 		// above the horizon.
-		Vector3 rep = Vector3.zero;
+		Vector3 groundPoint = Vector3.zero;
 		// Ground plane is y = 0, facing up.
 		Plane p = new Plane(Vector3.up, Vector3.zero);
 		float dist;
 		if(p.Raycast(ray, out dist)){
-			 rep = ray.GetPoint(dist);
+			 groundPoint = ray.GetPoint(dist);
 		}
 		
-		character.OnTap(rep);
+		character.OnTap(groundPoint);
 
 		ExerciseData data = currentExerciseObject.GetComponent<ExerciseData>();
 		if (data != null && data.exerciseType == ExerciseData.ExerciseType.ERunning) {
-			rep = FlyCameraToPosition(rep);
+			groundPoint = FlyCameraToPosition(groundPoint);
 		}
 	}
 	
