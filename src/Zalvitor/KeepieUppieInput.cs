@@ -61,10 +61,10 @@ namespace Zalvitor
                 float flightDuration = flightTime;
                 // With flightTime zero, as right after Start, the division gives infinity or NaN,
                 // and Mathf.Clamp turns infinity into 1.
-                float ft_ = Mathf.Clamp((Time.time - flightTimeStart) / flightDuration, 0.0f, 1.0f);
+                float flightFraction = Mathf.Clamp((Time.time - flightTimeStart) / flightDuration, 0.0f, 1.0f);
                 // The cubic easing keeps the turn slow early in the flight and fast near its end;
                 // at half the flight only 12.5% of the turn is done.
-                Vector3 final = facingStart + (facingEnd - facingStart) * (ft_ * ft_ * ft_);
+                Vector3 final = facingStart + (facingEnd - facingStart) * (flightFraction * flightFraction * flightFraction);
                 character.transform.LookAt(final);
             }
 
