@@ -38,11 +38,11 @@ namespace Zalvitor
 			Vector3 dir = Vector3.Cross(foot2foot.normalized, Vector3.up);
 			transform.rotation = Quaternion.LookRotation(dir, Vector3.up);
 
-			Vector3 go = (leftFoot.right.normalized + rightFoot.right.normalized) *0.5f;
+			Vector3 meanRight = (leftFoot.right.normalized + rightFoot.right.normalized) *0.5f;
 			
 			// Offset is local: x runs along the feet line, z along the mean foot right-axis, and y
 			// along their cross product.
-			Vector3 off = foot2foot.normalized*Offset.x + Vector3.Cross(foot2foot.normalized, go).normalized*Offset.y + go*Offset.z;
+			Vector3 off = foot2foot.normalized*Offset.x + Vector3.Cross(foot2foot.normalized, meanRight).normalized*Offset.y + meanRight*Offset.z;
 			// The height is fixed at 0.5 before the offset is added, overriding the +1 lift
 			// applied above.
 			transform.position = new Vector3(transform.position.x, 0.5f, transform.position.z) + off;
@@ -72,9 +72,9 @@ namespace Zalvitor
 				Vector3 dir = Vector3.Cross(hand2hand.normalized, Vector3.up);
 				transform.rotation = Quaternion.LookRotation(dir, Vector3.up);
 				
-				Vector3 go = (leftHand.right.normalized + rightHand.right.normalized) *0.5f;
+				Vector3 meanRight = (leftHand.right.normalized + rightHand.right.normalized) *0.5f;
 				
-				Vector3 off = hand2hand.normalized*Offset.x + Vector3.Cross(hand2hand.normalized, go).normalized*Offset.y + go*Offset.z;
+				Vector3 off = hand2hand.normalized*Offset.x + Vector3.Cross(hand2hand.normalized, meanRight).normalized*Offset.y + meanRight*Offset.z;
 				transform.position = leftHandPos + mid + off;
 			}
 
