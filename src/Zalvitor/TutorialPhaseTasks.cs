@@ -19,7 +19,7 @@ namespace Zalvitor
         enum SubPhase { None, Walking, ShowTask, HighlightTask, SelectItem, Shooting, Done };
 
         /// <summary>
-        /// Also used as the arrow delay and as the tapping finger's animator speed.
+        /// How long ShowTask and HighlightTask last before UpdatePhase moves on.
         /// </summary>
         private const float WAIT_TIME_BETWEEN_PHASE_CHANGES = 0.25f;
         private SubPhase phase;
@@ -199,7 +199,7 @@ namespace Zalvitor
             t.TargetObject = GameObject.Instantiate(Resources.Load("Playground/Standards/CardboardBoxWhite")) as GameObject;
             t.TargetObject.transform.position = PlacementMode.FindFreePositionForObject(t.TargetObject, Camera.main, targetPlacementSpots,
                 GameMode.IgnoreGroundLayerForRaycast());
-            t.Arrow = createArrow(shootingSpot, t.TargetObject, 0, WAIT_TIME_BETWEEN_PHASE_CHANGES);
+            t.Arrow = createArrow(shootingSpot, t.TargetObject, 0, 0.25f);
             t.Finger = createFinger(t.Arrow);
             targets.Add(t);
         }
@@ -363,7 +363,7 @@ namespace Zalvitor
             {
                 highlight = GameObject.Instantiate(Resources.Load("UI/TappingFinger")) as GameObject;
                 // The tapping animation plays at a quarter of normal speed.
-                highlight.GetComponent<Animator>().speed = WAIT_TIME_BETWEEN_PHASE_CHANGES;
+                highlight.GetComponent<Animator>().speed = 0.25f;
             }
             highlight.transform.SetParent(gameObject.transform, false);
 
