@@ -100,9 +100,9 @@ internal class ExerciseTapInput : ExerciseBaseInput
 				foreach (float tapTime in tapHistory) {
 					// Each tap is weighted by its age: a fresh tap counts 1, one 0.5 s old counts
 					// 0.5.
-					float time = 1.0f - (now - tapTime);
+					float weight = 1.0f - (now - tapTime);
 					
-					tapRate += time;
+					tapRate += weight;
 				}
 				
 				if (tapRate > max_tapRate) {
