@@ -68,8 +68,8 @@ namespace Zalvitor
                 // every count up to optimal, so the division is only reached with a positive count
                 // over optimal.
                 var shotsRange = TotalNumberOfShots - optimalNumberOfShots;
-                var offset = 1 - ((float)shotsOffset / (float)shotsRange);
-                var offsetStars = Mathf.RoundToInt(offset * (float)Challenge.MAX_NUMBER_OF_STARS);
+                var offset = 1 - ((float)shotsOffset / shotsRange);
+                var offsetStars = Mathf.RoundToInt(offset * Challenge.MAX_NUMBER_OF_STARS);
                 Debug.Log("GetNumberofStars offset: " + offset);
                 // clamp result to 1-max.
                 return Mathf.Clamp(offsetStars, 1, Challenge.MAX_NUMBER_OF_STARS);
@@ -110,8 +110,7 @@ namespace Zalvitor
         {
             // The optimal count is three fewer than the budget, floored at zero, so 5 kicks give 2
             // and 3 or fewer kicks give 0.
-            var so = Math.Max(TotalNumberOfShots - 3, 0);
-            optimalNumberOfShots = so;
+            optimalNumberOfShots = Math.Max(TotalNumberOfShots - 3, 0);
 
             // Clearing first keeps a retried challenge from piling up tasks from the previous run.
             tasks.Clear();

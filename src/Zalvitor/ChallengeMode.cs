@@ -160,22 +160,22 @@ namespace Zalvitor
             if (!mainLogic.immediateChallengeMode)
             {
                 var challenge = Game.Instance.Calendar.SelectedDay.challenge;
-                int optRews = 0;
+                int stars = 0;
                 if (passed)
                 {
-                    optRews = challengeLogic.GetNumberOfStars();
+                    stars = challengeLogic.GetNumberOfStars();
 
-                    Debug.Log("ChallengeLogic NumberOfStars: " + optRews);
+                    Debug.Log("ChallengeLogic NumberOfStars: " + stars);
                     Debug.Log("Challenge NumberOfStars: " + challenge.NumberOfStars);
 
                     // Check if the given no of stars is more than prev.
-                    challenge.NumberOfStars = Math.Max(challenge.NumberOfStars, optRews);
+                    challenge.NumberOfStars = Math.Max(challenge.NumberOfStars, stars);
 
                     // May be redundant, but state needs to be set to change star status from default image to won.
                     Game.Instance.Calendar.SelectedDay.SetState(Mark.State.Current);
                     Game.Instance.Player.RecalculateSkillData();
                 }
-                Game.Instance.PopupManager.ChallengeEndFrame.SetNumberOfStars(optRews);
+                Game.Instance.PopupManager.ChallengeEndFrame.SetNumberOfStars(stars);
             }
 
             challengeLogic.Uninitialize();
@@ -213,9 +213,9 @@ namespace Zalvitor
         {
             var selectedDay = Game.Instance.Calendar.SelectedDay;
 
-            // The name says the opposite of the value: this is true while the challenge has not
-            // yet been completed, and that is when the reward popup is shown.
-            var challengeIsAlreadyCompleted = !selectedDay.challenge.IsCompleted;
+            // True while the challenge has not yet been completed, which is when the reward popup
+            // is shown.
+            var challengeNotYetCompleted = !selectedDay.challenge.IsCompleted;
 
             Game.Instance.PopupManager.ChallengeEndFrame.Completed();
 
@@ -225,7 +225,7 @@ namespace Zalvitor
 
             if (!mainLogic.immediateChallengeMode)
             {
-                if (challengeIsAlreadyCompleted)
+                if (challengeNotYetCompleted)
                 {
                     Game.Instance.PopupManager.SetVisible(PopupManager.PopupType.EReward, true);
                 }
