@@ -20,34 +20,34 @@ public class AutoGridLayout : GridLayoutGroup
     {
         base.CalculateLayoutInputHorizontal();
 
-        float parentWidth = -1;
-        float parentHeight = -1;
+        float columns = -1;
+        float rows = -1;
 
         if (m_IsColumn)
         {
-            parentWidth = m_Column;
-            if (parentWidth <= 0)
-                parentWidth = 1;
+            columns = m_Column;
+            if (columns <= 0)
+                columns = 1;
 
             // Float division keeps the rounding up. For example, 7 children in 3 columns give
             // ceil(7/3) = 3 rows.
-            parentHeight = Mathf.CeilToInt(transform.childCount / parentWidth);
+            rows = Mathf.CeilToInt(transform.childCount / columns);
         }
         else
         {
-            parentHeight = m_Row;
-            if (parentHeight <= 0)
-                parentHeight = 1;
+            rows = m_Row;
+            if (rows <= 0)
+                rows = 1;
 
-            parentWidth = Mathf.CeilToInt(transform.childCount / parentHeight);
+            columns = Mathf.CeilToInt(transform.childCount / rows);
         }
 
-        float cellHeight = (rectTransform.rect.height - (parentHeight - 1) * spacing.y - (padding.top + padding.bottom)) ;
-        float cellWidth = (rectTransform.rect.width - (parentWidth - 1) * spacing.x - (padding.right + padding.left));
+        float cellHeight = (rectTransform.rect.height - (rows - 1) * spacing.y - (padding.top + padding.bottom)) ;
+        float cellWidth = (rectTransform.rect.width - (columns - 1) * spacing.x - (padding.right + padding.left));
 
         // For example, width 300, 3 columns, spacing 10 and no padding give (300 - 20) / 3 ≈ 93.3
         // per cell.
-        Vector2 cellSize = new Vector2(cellWidth / parentWidth, cellHeight / parentHeight);
+        Vector2 cellSize = new Vector2(cellWidth / columns, cellHeight / rows);
         this.cellSize = cellSize;
     }
 }
