@@ -208,8 +208,8 @@ public class MainMenu : MonoBehaviour {
         // again. dataChanged is forced on so that SaveGameData writes the cloud copy to local
         // storage.
         Game.Instance.Data.DoNotAllowSave = true;
-        bool gamePaused = false;
-        Player player = Game.Instance.Data.ParseData(receivedPlayerData, ref gamePaused);
+        bool versionOk = false;
+        Player player = Game.Instance.Data.ParseData(receivedPlayerData, ref versionOk);
 
         Game.Instance.UpdatePlayer(player);
 
@@ -366,8 +366,8 @@ public class MainMenu : MonoBehaviour {
                 // uploaded instead of being compared.
                 if (gdas.d != string.Empty)
                 {
-                    bool lsPaused = false;
-                    int cloudLevel = Game.Instance.Data.GetLevelFromData(gdas.d, ref lsPaused);
+                    bool versionOk = false;
+                    int cloudLevel = Game.Instance.Data.GetLevelFromData(gdas.d, ref versionOk);
                     // Local progress as a linear level number, with 30 days per scene. Example:
                     // Day 4 in scene 2 gives 4 + 1 + 60 = 65.
                     int localLevel = Game.Instance.Player.Day + 1 + (Game.Instance.Player.CurrentSceneIndex * 30);
@@ -456,14 +456,14 @@ public class MainMenu : MonoBehaviour {
         initializeAchievements = true;
         initializeLeaderboards = true;
         updateUserId = true;
-        bool gamePaused = false;
+        bool versionOk = false;
         bool initializePlayer = false;
 
         // Loads the local save for userId only once per launch, because ApplicationStarted is
         // cleared here. If no save exists, a new player is created and saved at once.
         if (Game.Instance.ApplicationStarted)
         {
-            Player player = Game.Instance.Data.LoadFrom(userId, ref gamePaused);
+            Player player = Game.Instance.Data.LoadFrom(userId, ref versionOk);
             Game.Instance.UpdatePlayer(player);
             Game.Instance.ApplicationStarted = false;
 
