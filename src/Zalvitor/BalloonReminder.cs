@@ -297,10 +297,10 @@ namespace Zalvitor
 		/// </summary>
 		private ItemListDefinition GetObjectByCategory(Category.Type type)
 		{
-			Category energyCategory = Game.Instance.GetCategory(type);
+			Category category = Game.Instance.GetCategory(type);
 
 			List<ItemListDefinition> multiplayerEnergySource =
-				energyCategory.items.Where(x =>
+				category.items.Where(x =>
 				                           x.state == ItemListDefinition.ItemState.EUnlocked &&
 				                           x.CanUseAdsToPurchase &&
 				                           x.NumberOfAdsToWatchToPurchase > 0).ToList();
@@ -310,7 +310,7 @@ namespace Zalvitor
 				return multiplayerEnergySource[randomIndex];
 			} else {
 				List<ItemListDefinition> singlePlayerEnergySource =
-					energyCategory.items.Where(x =>
+					category.items.Where(x =>
 					                           x.state == ItemListDefinition.ItemState.EUnlocked &&
 					                           x.PriceInCoins <= Game.Instance.Player.Coins).ToList();
 
@@ -321,7 +321,7 @@ namespace Zalvitor
 				}
 
 				if (type == Category.Type.EEnergy) {
-					return energyCategory.GetItemByName("Water bottle");
+					return category.GetItemByName("Water bottle");
 				}
 			}
 
