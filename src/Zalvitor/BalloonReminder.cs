@@ -299,25 +299,25 @@ namespace Zalvitor
 		{
 			Category category = Game.Instance.GetCategory(type);
 
-			List<ItemListDefinition> multiplayerEnergySource =
+			List<ItemListDefinition> adPurchasableItems =
 				category.items.Where(x =>
 				                           x.state == ItemListDefinition.ItemState.EUnlocked &&
 				                           x.CanUseAdsToPurchase &&
 				                           x.NumberOfAdsToWatchToPurchase > 0).ToList();
 
-			if (multiplayerEnergySource.Count > 0) {
-				int randomIndex = UnityEngine.Random.Range(0, multiplayerEnergySource.Count);
-				return multiplayerEnergySource[randomIndex];
+			if (adPurchasableItems.Count > 0) {
+				int randomIndex = UnityEngine.Random.Range(0, adPurchasableItems.Count);
+				return adPurchasableItems[randomIndex];
 			} else {
-				List<ItemListDefinition> singlePlayerEnergySource =
+				List<ItemListDefinition> affordableItems =
 					category.items.Where(x =>
 					                           x.state == ItemListDefinition.ItemState.EUnlocked &&
 					                           x.PriceInCoins <= Game.Instance.Player.Coins).ToList();
 
-				if (singlePlayerEnergySource.Count > 0) {
-					ItemListDefinition itemWithMaxPrice = singlePlayerEnergySource.WhereMax(i => i.PriceInCoins);
+				if (affordableItems.Count > 0) {
+					ItemListDefinition itemWithMaxPrice = affordableItems.WhereMax(i => i.PriceInCoins);
 					// Ties on the highest price resolve to the first such item in list order.
-					return singlePlayerEnergySource.First(x => x.PriceInCoins == itemWithMaxPrice.PriceInCoins);
+					return affordableItems.First(x => x.PriceInCoins == itemWithMaxPrice.PriceInCoins);
 				}
 
 				if (type == Category.Type.EEnergy) {
