@@ -29,7 +29,7 @@ namespace Zalvitor
 			}
 		}
 
-		private int visibleDuration = 5;
+		private int visibleDuration = VISIBLE_DURATION;
 
 		private GameObject balloon;
 		private Image icon;
