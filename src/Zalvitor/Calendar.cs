@@ -286,11 +286,11 @@ namespace Zalvitor
         private void ShowDayDetails(Day day)
         {
             // True while the task list is NOT yet completed.
-            bool taskListCompleted = !day.IsTaskListCompleted;
+            bool taskListUnfinished = !day.IsTaskListCompleted;
 
             // Tasks are shown only for an unfinished list in the calendar's own scene. Otherwise
             // the challenge is shown, and with no challenge neither view changes.
-            if (taskListCompleted && Game.Instance.ActiveScene == Game.Instance.CurrentScene)
+            if (taskListUnfinished && Game.Instance.ActiveScene == Game.Instance.CurrentScene)
             {
                 challengeView.SetActive(false);
                 tasksView.SetActive(true);
