@@ -245,9 +245,7 @@ namespace Zalvitor{
 
             Debug.Log("reward name: " + challenge.rewardName);
                     
-			ItemListDefinition ild = cat.GetItemByName (challenge.rewardName);
-
-			return ild;	
+			return cat.GetItemByName (challenge.rewardName);
 
 		}
 
