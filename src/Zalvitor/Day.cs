@@ -221,7 +221,7 @@ namespace Zalvitor{
 
 		public static void UnlockAndMakeAvailable(ItemListDefinition ild){
 
-			ild.Condition = 100;
+			ild.Condition = ItemListDefinition.MAX_CONDITION;
 
 			if (!Game.Instance.Player.IsItemOwned (ild.Name)) {
 				Game.Instance.Player.AddOwnedItem (ild);
