@@ -38,9 +38,9 @@ namespace Zalvitor {
            
            if(visible) {
                 // Energy		
-		        this.energy.transform.FindChild("Progress").transform.FindChild("Value").GetComponent<Progress>().SetProgress(Game.Instance.Player.Nrg / 100.0f);
+		        this.energy.transform.FindChild("Progress").transform.FindChild("Value").GetComponent<Progress>().SetProgress(Game.Instance.Player.Nrg / Player.MAX_ENERGY_LEVEL);
 
-		        float progress = Game.Instance.Player.Nrg / 100.0f;
+		        float progress = Game.Instance.Player.Nrg / Player.MAX_ENERGY_LEVEL;
 				// Adds half a percent so the cast truncates to the nearest integer. For example,
 				// 67.6 shows "68 %".
 				progress += 0.005f;

@@ -203,7 +203,7 @@ namespace Zalvitor
         private void UpdateEnergy() {
             // Nrg 37 gives 0.375, shown as "37 %", with the bar 24 px wide (64 × 0.375). Nrg 100
             // gives a bar of 64.32 px.
-            float energy = Game.Instance.Player.Nrg / 100f;
+            float energy = Game.Instance.Player.Nrg / Player.MAX_ENERGY_LEVEL;
             energy = energy + 0.005f;
             string text = ((int)(energy * 100)).ToString() + " %";
             EnergyText.GetComponent<Text>().text = text;
