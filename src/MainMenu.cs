@@ -148,7 +148,7 @@ public class MainMenu : MonoBehaviour {
             // Example: with the flag set, the player gains 50 coins and energy is set to 100.0,
             // not added to.
             Game.Instance.Player.AlterCoins(50);
-            Game.Instance.Player.Nrg = 100.0f;
+            Game.Instance.Player.Nrg = Player.MAX_ENERGY_LEVEL;
             welcomeBackDialog.SetVisible(true);
         }
 
