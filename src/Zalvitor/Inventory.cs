@@ -145,15 +145,15 @@ namespace Zalvitor {
 		/// the result is false.
 		/// </summary>
 		private bool HandleItemListSelection(ItemListDefinition data) {
-			bool showModenItemsPanel = false;
+			bool hideSubItemsPanel = false;
 			if (data.state == ItemListDefinition.ItemState.EAvailable || data.state == ItemListDefinition.ItemState.EInUse || !data.Purchasable) {
 				string itemEventId = "InventoryItemSelected:" + data.Name;
 
 				Util.NewAnalyticsEvent(itemEventId);
 
-				showModenItemsPanel = data.ItemSelected();
+				hideSubItemsPanel = data.ItemSelected();
 			}
-			return showModenItemsPanel;
+			return hideSubItemsPanel;
 		}
 
         /// <summary>
