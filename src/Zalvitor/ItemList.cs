@@ -199,8 +199,8 @@ public abstract class ItemList
 			// Start rotation state.
 			if (RotateMenuButton == true)
 			{
-				int hash2 = Animator.StringToHash("RotateTo0Degree");
-				menuButton.GetComponent<Animator>().SetTrigger(hash2);
+				int rotationHash = Animator.StringToHash("RotateTo0Degree");
+				menuButton.GetComponent<Animator>().SetTrigger(rotationHash);
 			}
 			
 			animator.SetBool(hash, false);
@@ -227,8 +227,8 @@ public abstract class ItemList
 			// Start rotation state.
 			if (RotateMenuButton == true)
 			{
-				int hash2 = Animator.StringToHash("RotateTo180Degree");
-				menuButton.GetComponent<Animator>().SetTrigger(hash2);
+				int rotationHash = Animator.StringToHash("RotateTo180Degree");
+				menuButton.GetComponent<Animator>().SetTrigger(rotationHash);
 			}
 			
 			collapse = false;
