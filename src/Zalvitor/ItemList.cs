@@ -512,7 +512,7 @@ public abstract class ItemList
 					panelAnimator.SetBool(moveHash, true);
 					
 					GameObject menuButton = itemsPanel.transform.FindChild("MenuButton").gameObject;
-					Animator animator2 = menuButton.GetComponent<Animator>();
+					Animator menuButtonAnimator = menuButton.GetComponent<Animator>();
 					menuButton.GetComponent<StatePreserver>().SetState(MENU_ANIMATION_MOVE_UP);
 
 					if (SubMenuOpened != null)
