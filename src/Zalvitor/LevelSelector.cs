@@ -45,11 +45,11 @@ namespace Zalvitor
 
 			this.level = this.rootFrame.transform.Find ("Level").gameObject;
 			
-			this.levelItem = (GameObject)this.level.transform.Find ("LevelItem").gameObject;
+			this.levelItem = this.level.transform.Find ("LevelItem").gameObject;
 
-			this.description = (GameObject) this.level.transform.Find ("Description").gameObject;
+			this.description = this.level.transform.Find ("Description").gameObject;
 
-      this.nextButton = (GameObject)this.level.transform.Find ("NextButton").gameObject;
+      this.nextButton = this.level.transform.Find ("NextButton").gameObject;
 
       this.lockImage = levelItem.transform.Find ("Lock").gameObject;
 
