@@ -33,13 +33,13 @@ namespace Zalvitor
 
     private int currentSceneIndex;
 
-    private MainMenu igf;
+    private MainMenu menu;
 
-		public LevelSelector(MainMenu igf, GameObject rootFrame, MainLogic ml)
+		public LevelSelector(MainMenu menu, GameObject rootFrame, MainLogic ml)
 		{
 			this.rootFrame = rootFrame;
 
-      this.igf = igf;
+      this.menu = menu;
 
 			this.ml = ml;
 

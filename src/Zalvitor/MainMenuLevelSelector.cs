@@ -20,13 +20,13 @@ namespace Zalvitor
 
         private MainLogic ml;
         private int currentSceneIndex;
-        private MainMenu igf;
+        private MainMenu menu;
         private List<LevelItem> levels = new List<LevelItem>();
 
-        public MainMenuLevelSelector(MainMenu igf, GameObject rootFrame, MainLogic ml)
+        public MainMenuLevelSelector(MainMenu menu, GameObject rootFrame, MainLogic ml)
         {
             this.rootFrame = rootFrame;
-            this.igf = igf;
+            this.menu = menu;
             this.ml = ml;
 
             GameObject levelRoot = rootFrame.transform.FindChild("Levels").gameObject;
