@@ -135,9 +135,9 @@ namespace Zalvitor {
                 GameObject.Destroy(existingItem.gameObject);
             }
             
-            GameObject itemnearfull = GameObject.Instantiate(Resources.Load(NEAR_FIELD_OBJECT_NAME)) as GameObject;
-            itemnearfull.name = NEAR_FIELD_OBJECT_NAME;
-            itemnearfull.transform.SetParent(camera.transform, false);
+            GameObject nearFieldObject = GameObject.Instantiate(Resources.Load(NEAR_FIELD_OBJECT_NAME)) as GameObject;
+            nearFieldObject.name = NEAR_FIELD_OBJECT_NAME;
+            nearFieldObject.transform.SetParent(camera.transform, false);
 
             if (category != null) {
                 ItemListDefinition item = category.GetItemByName(currentDay.challenge.rewardName);
@@ -173,28 +173,28 @@ namespace Zalvitor {
                                 {
                                     GameObject startConePrefab = GameObject.Instantiate(Resources.Load("Playground/Standards/Cone1")) as GameObject;
                                     startConePrefab.GetComponent<Rigidbody>().isKinematic = true;
-                                    GameObject nearfieldContainer = itemnearfull.transform.FindChild(NEAR_FIELD_CONTAINER_OBJECT_NAME).gameObject;
+                                    GameObject nearfieldContainer = nearFieldObject.transform.FindChild(NEAR_FIELD_CONTAINER_OBJECT_NAME).gameObject;
                                     startConePrefab.transform.localPosition = new Vector3(1, 0, 0);
                                     startConePrefab.transform.SetParent(nearfieldContainer.transform, false);
                                 }
                                 else if(item.Name == "Sprint")
                                 {
                                     GameObject startLinePrefab = GameObject.Instantiate(Resources.Load("Street/Exercise/SprintGameLine")) as GameObject;
-                                    GameObject nearfieldContainer = itemnearfull.transform.FindChild(NEAR_FIELD_CONTAINER_OBJECT_NAME).gameObject;
+                                    GameObject nearfieldContainer = nearFieldObject.transform.FindChild(NEAR_FIELD_CONTAINER_OBJECT_NAME).gameObject;
                                     startLinePrefab.transform.localPosition = new Vector3(1, -0.84f, 2.88f);
                                     startLinePrefab.transform.SetParent(nearfieldContainer.transform, false);
                                 }
                                 
                                 // The container Animator is turned off for player-based previews
                                 // so it does not move the player during playback.
-                                itemnearfull.GetComponent<Animator>().enabled = false;
+                                nearFieldObject.GetComponent<Animator>().enabled = false;
                                 this.restorePlayerTransformation = true;
                             }
                             else if (item.Type == "BasicExercise") {
                                 GameObject exercisePrefab = GameObject.Instantiate(Resources.Load(item.Prefab)) as GameObject;
                                 ExerciseData exerciseData = exercisePrefab.GetComponent<ExerciseData>();
 
-                                itemnearfull.GetComponent<Animator>().enabled = false;
+                                nearFieldObject.GetComponent<Animator>().enabled = false;
                                 Game.Instance.PlayerGameObject.GetComponent<Character>().StartExercisePlayback(exerciseData);
 
                                 this.rewardObject = Game.Instance.PlayerGameObject;
@@ -310,7 +310,7 @@ namespace Zalvitor {
 
             // The name looked up here must match a child of the Resources prefab
             // "ItemNearFieldObject".
-            GameObject container = itemnearfull.transform.FindChild(NEAR_FIELD_CONTAINER_OBJECT_NAME).gameObject;
+            GameObject container = nearFieldObject.transform.FindChild(NEAR_FIELD_CONTAINER_OBJECT_NAME).gameObject;
 
             // Disable logic in reward object. The player keeps its own, as it goes back to play
             // when the popup closes.
@@ -375,7 +375,7 @@ namespace Zalvitor {
 
             // Fitting runs last so the bounds include the reward model and any cones or lines that
             // were added.
-            this.fitToCamera(camera.GetComponent<Camera>(), itemnearfull);
+            this.fitToCamera(camera.GetComponent<Camera>(), nearFieldObject);
         }
 
         /// <summary>
@@ -388,12 +388,12 @@ namespace Zalvitor {
             
             if (camera != null) {
                 if (this.rewardObject != null) {
-                    Transform itemnearfull = camera.transform.FindChild(NEAR_FIELD_OBJECT_NAME);
+                    Transform nearFieldObject = camera.transform.FindChild(NEAR_FIELD_OBJECT_NAME);
                     
-                    if (itemnearfull != null) {
+                    if (nearFieldObject != null) {
                         this.rewardObject.transform.parent = null;
 
-                        GameObject.Destroy(itemnearfull.gameObject);
+                        GameObject.Destroy(nearFieldObject.gameObject);
 
                         if (this.restorePlayerTransformation) {
                             this.rewardObject.transform.position = this.playerPosition;
