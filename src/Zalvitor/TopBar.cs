@@ -170,12 +170,12 @@ namespace Zalvitor
         /// plays.
         /// </summary>
         private bool UpdateStars() {
-            var cachedStarCount = Game.Instance.Player.CurrentStarCount;
-            var cachedMaxStarCount = Game.Instance.Player.MaxStarCountFromStartToCurrentLevel;
+            var starCount = Game.Instance.Player.CurrentStarCount;
+            var maxStarCount = Game.Instance.Player.MaxStarCountFromStartToCurrentLevel;
 
-            if(cachedStarsValue != cachedStarCount || cachedMaxStarsValue != cachedMaxStarCount) {
-                cachedStarsValue = cachedStarCount;
-                cachedMaxStarsValue = cachedMaxStarCount;
+            if(cachedStarsValue != starCount || cachedMaxStarsValue != maxStarCount) {
+                cachedStarsValue = starCount;
+                cachedMaxStarsValue = maxStarCount;
 
                 StarsText.text = cachedStarsValue.ToString() + " / " + cachedMaxStarsValue.ToString();
                 return true;
