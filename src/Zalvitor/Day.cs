@@ -221,7 +221,7 @@ namespace Zalvitor{
 
 		public static void UnlockAndMakeAvailable(ItemListDefinition ild){
 
-			ild.Condition = 100;
+			ild.Condition = ItemListDefinition.MAX_CONDITION;
 
 			if (!Game.Instance.Player.IsItemOwned (ild.Name)) {
 				Game.Instance.Player.AddOwnedItem (ild);
@@ -245,9 +245,7 @@ namespace Zalvitor{
 
             Debug.Log("reward name: " + challenge.rewardName);
                     
-			ItemListDefinition ild = cat.GetItemByName (challenge.rewardName);
-
-			return ild;	
+			return cat.GetItemByName (challenge.rewardName);
 
 		}
 

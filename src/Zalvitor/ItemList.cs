@@ -199,8 +199,8 @@ public abstract class ItemList
 			// Start rotation state.
 			if (RotateMenuButton == true)
 			{
-				int hash2 = Animator.StringToHash("RotateTo0Degree");
-				menuButton.GetComponent<Animator>().SetTrigger(hash2);
+				int rotationHash = Animator.StringToHash("RotateTo0Degree");
+				menuButton.GetComponent<Animator>().SetTrigger(rotationHash);
 			}
 			
 			animator.SetBool(hash, false);
@@ -227,8 +227,8 @@ public abstract class ItemList
 			// Start rotation state.
 			if (RotateMenuButton == true)
 			{
-				int hash2 = Animator.StringToHash("RotateTo180Degree");
-				menuButton.GetComponent<Animator>().SetTrigger(hash2);
+				int rotationHash = Animator.StringToHash("RotateTo180Degree");
+				menuButton.GetComponent<Animator>().SetTrigger(rotationHash);
 			}
 			
 			collapse = false;
@@ -512,7 +512,7 @@ public abstract class ItemList
 					panelAnimator.SetBool(moveHash, true);
 					
 					GameObject menuButton = itemsPanel.transform.FindChild("MenuButton").gameObject;
-					Animator animator2 = menuButton.GetComponent<Animator>();
+					Animator menuButtonAnimator = menuButton.GetComponent<Animator>();
 					menuButton.GetComponent<StatePreserver>().SetState(MENU_ANIMATION_MOVE_UP);
 
 					if (SubMenuOpened != null)

@@ -33,23 +33,23 @@ namespace Zalvitor
 
     private int currentSceneIndex;
 
-    private MainMenu igf;
+    private MainMenu menu;
 
-		public LevelSelector(MainMenu igf, GameObject rootFrame, MainLogic ml)
+		public LevelSelector(MainMenu menu, GameObject rootFrame, MainLogic ml)
 		{
 			this.rootFrame = rootFrame;
 
-      this.igf = igf;
+      this.menu = menu;
 
 			this.ml = ml;
 
 			this.level = this.rootFrame.transform.Find ("Level").gameObject;
 			
-			this.levelItem = (GameObject)this.level.transform.Find ("LevelItem").gameObject;
+			this.levelItem = this.level.transform.Find ("LevelItem").gameObject;
 
-			this.description = (GameObject) this.level.transform.Find ("Description").gameObject;
+			this.description = this.level.transform.Find ("Description").gameObject;
 
-      this.nextButton = (GameObject)this.level.transform.Find ("NextButton").gameObject;
+      this.nextButton = this.level.transform.Find ("NextButton").gameObject;
 
       this.lockImage = levelItem.transform.Find ("Lock").gameObject;
 
