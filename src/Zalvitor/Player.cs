@@ -68,8 +68,8 @@ namespace Zalvitor
 
         private float nrg = 100f;
 
-        public int AdDelayTimer = AdManager.AD_DELAY_DURATION;
-        public int GiftDelayTimer = AdManager.GIFT_DELAY_DURATION;
+        public int AdDelayTimer = 180;
+        public int GiftDelayTimer = 1800;
         private float persistentSkillValue = 0.5f;
 
         public bool WelcomeBack = false;
